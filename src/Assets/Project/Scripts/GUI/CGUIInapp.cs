@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class CGUIInapp : MonoBehaviour
+{
+    public CGUIInapp()
+    {
+
+    }
+
+}

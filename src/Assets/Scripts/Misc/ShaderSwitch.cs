@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+public class CShaderSwitch : MonoBehaviour
+{
+    public static void SwitchShaders(bool useEnhanced)
+    {
+    }
+}

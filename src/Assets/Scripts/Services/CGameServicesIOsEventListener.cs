@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Prime31 
+{
+    public class GameCenterEventListener : MonoBehaviour
+    {
+
+    }
+}
