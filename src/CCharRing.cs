@@ -188,7 +188,7 @@ public class CCharRing : MonoBehaviour
 				   m_Character.GetCurrState() != ECharStates.INCAPACITATED &&
 					CTurnManager.GetCurrState() != ETurnState.ENM_ACTION_UNDERWAY) {
 			newRingType					= ECharRingType.OPERATOR_ACTIVE;
-		} else if (m_Character.GetCharType() == CCharacter.ECharTypes.BASIC) {
+		} else if (m_Character.GetCharType() == ECharType.OPERATOR) {
 
 			if(m_Character.GetCharDataComponent().GetCurrAP () > 0 && 
 				m_Character.GetCurrState() != ECharStates.INCAPACITATED &&
@@ -243,7 +243,7 @@ public class CCharRing : MonoBehaviour
 			Init(true);
 		}
 
-		if (m_Character.GetCharType () == CCharacter.ECharTypes.BASIC) {
+		if (m_Character.GetCharType () == ECharType.OPERATOR) {
 			RefreshAPRing();
 		}
 	}

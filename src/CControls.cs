@@ -456,7 +456,7 @@ public class CControls : MonoBehaviour, IInputHandler
     
     if (CLoaderScene.GetLoadedLevelName().Contains("Scene_Starter"))
       {
-	if (CGUIMainMenu.GetMenuState() == EMenuState.MODE_SELECTION)
+	if (CGUIMainMenu.GetMenuState() == CGUIMainMenu.EMenuState.MODE_SELECTION)
 	  if (!initedByBButton)
 	    Application.Quit();
 	return;

@@ -371,6 +371,12 @@ public class CGUIEquipScreen : MonoBehaviour
 		PoolSlotItemSelected(initedBy, true);
 	}
 	
+	// Event "EquippingClickedListItem": pool slot idx (0 based) clicked
+	public static void	SelectItem( int idx )
+	{
+		s_Instance.PoolSlotItemSelectedClick(s_Instance.m_PoolItemSlots[idx].gameObject);
+	}
+	
 	void	PoolSlotItemSelected( GameObject initedBy, bool equipIfAlreadySel = false )
 	{
 		int lastSelItemIdx = m_SelItemIdx;
@@ -440,7 +446,7 @@ public class CGUIEquipScreen : MonoBehaviour
 		{
 			s_Instance.m_SelItemName.text = CText.GetText(s_Instance.m_ShownPoolItems[currSelItemIdx].m_ItemName);			
 			s_Instance.m_SelItemDesc.text = CText.GetText(s_Instance.m_ShownPoolItems[currSelItemIdx].m_ItemDescription);
-			if (s_Instance.m_ShownPoolItems[currSelItemIdx].m_ItemType == EInvItemType.WEAPON)
+			if (s_Instance.m_ShownPoolItems[currSelItemIdx].m_ItemType == EInvItemType.WEAPONS)
 			{
 				s_Instance.m_SelItemDesc.text += "\n\n" + CWeaponData.GetWeaponTypeSpecsDescription(CWeaponList.GetWeaponTypeForListEntry(s_Instance.m_ShownPoolItems[currSelItemIdx].m_WeaponListEntry));
 			}			

@@ -36,7 +36,7 @@ public class CLevelTapSolver : MonoBehaviour {
     }
 
 
-    public static void ToggleGetSpotMode(bool state, ESelectSpotMode mode)
+    public static void ToggleGetSpotMode(bool state, ESelectSpotMode mode = ESelectSpotMode.GRENADE)
     {        
         s_SelectingLevelSpot    = state;
         
@@ -153,7 +153,7 @@ public class CLevelTapSolver : MonoBehaviour {
     }
 
 
-    public static RaycastHit[] GetTappedLevelObjects(Vector2 screen_touch_pos, uint layerMask, bool use_sphere = false)
+    public static RaycastHit[] GetTappedLevelObjects(Vector2 screen_touch_pos, uint layerMask = 0xffffffff, bool use_sphere = false)
     {
         Camera cam      = CCameraManager.GetStrategyCamera().GetCameraComponent();
         Ray touchRay    = cam.ScreenPointToRay(new Vector3(screen_touch_pos.x, screen_touch_pos.y, 0));

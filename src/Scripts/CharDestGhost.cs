@@ -380,7 +380,7 @@ public class CCharDestGhost : MonoBehaviour, IOnDemandUpdate
         return s_Instance.enabled;
     }
 
-    public static void ShowGhost(bool show, Vector2 screen_pos, bool is_gamepad)
+    public static void ShowGhost(bool show, Vector2 screen_pos = default(Vector2), bool is_gamepad = false)
     {
         if (!s_Instance) return;
 
@@ -462,7 +462,7 @@ public class CCharDestGhost : MonoBehaviour, IOnDemandUpdate
         }
     }
 
-    public static void UpdateGhostPos(Vector2 screen_pos, bool is_gamepad, bool is_tap, bool dontMoveCam = false)
+    public static void UpdateGhostPos(Vector2 screen_pos, bool is_gamepad = false, bool is_tap = false, bool dontMoveCam = false)
     {
         // Check if character panel's already opened
         if (CGUIIngameMenu.IsInGameMenuActive() || 

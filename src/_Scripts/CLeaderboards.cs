@@ -12,7 +12,8 @@ public enum ELeaderboardName
     MISSIONTIME_C2_L2,
     MISSIONTIME_C2_L3,
     MISSIONTIME_C2_L4,
-    MISSIONTIME_C2_L5
+    MISSIONTIME_C2_L5,
+    NOTDEF
 }
 
 public class CLeaderboards : MonoBehaviour 

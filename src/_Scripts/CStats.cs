@@ -255,6 +255,11 @@ public class CStats : MonoBehaviour
         s_GameStatsList.Add(newStat);
     }
 
+    public static void AdjValue(EStats stat, int int_val)
+    {
+        AdjValue(stat, int_val, 0.0f, string.Empty, false, true);
+    }
+
     public static void AdjValue(EStats stat, int int_val, float float_val, string str_val, bool bool_val, bool add_val = false)
     {
         GetStatEntry(GetStatInternalName(stat)).StoreValue(int_val, float_val, str_val, bool_val, add_val);

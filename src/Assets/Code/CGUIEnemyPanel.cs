@@ -196,7 +196,7 @@ public partial class CGUIEnemyPanel : MonoBehaviour, IOnDemandUpdate
 	}
 	
 	// show/hide the panel
-	public static void ToggleEnemyCharPanel( bool show, CCharacter character, bool isVisibleToCurrChar = true )
+	public static void ToggleEnemyCharPanel( bool show, CCharacter character = null, bool isVisibleToCurrChar = true )
 	{	
 		// don't do anything else if we're checking if the enemy panel is visible
 		if( show == IsPanelVisible() )

@@ -221,7 +221,7 @@ public class CCharActionManager : MonoBehaviour
                 break;
             case ECharActions.MOVE:
                 //is action camera anim possible
-                bool doActionCam = (m_CCharacter.GetCharType() == ECharType.OPERATOR && CCharacterManager.IsLastOperatorWithActionPoints(m_CCharacter) && action.APCost == 2 && CCameraManager.GetActionCamProb() != EActionCamProb.NEVER && CTurnManager.IsActionCameraLockedByInterrupt() == false && (CTools.PlayedOnComputer() || CLevelInit.IsEnhGFXModeEnabled()));
+                bool doActionCam = (m_CCharacter.GetCharType() == ECharType.OPERATOR && CCharacterManager.IsLastOperatorWithActionPoints(m_CCharacter) && action.APCost == 2 && CCameraManager.GetActionCamProb() != CCameraManager.EActionCamProb.NEVER && CTurnManager.IsActionCameraLockedByInterrupt() == false && (CTools.PlayedOnComputer() || CLevelInit.IsEnhGFXModeEnabled()));
                 if (doActionCam)
                 {
                     StartCoroutine(CCameraManager.SwitchToActionCameraWithWait(m_CCharacter, EActionCameraType.RUN, Vector3.zero, string.Empty, 0.3f));
@@ -982,7 +982,7 @@ public class CCharActionManager : MonoBehaviour
 
     public void SetCurrActionEndDelay(float delay) { m_CurrentActionEndDelay = delay; }
 
-    public void CreateAndInitAction(ECharActions action, ECharActions followUpAction, int APcost, CCharacter targetChar, Vector3 destination, float destinationDist)
+    public void CreateAndInitAction(ECharActions action, ECharActions followUpAction = ECharActions.NOTDEF, int APcost = 0, CCharacter targetChar = null, Vector3 destination = default(Vector3), float destinationDist = 0.0f)
     {
         TCharAction tAction = new TCharAction();
         tAction.Action = action;

@@ -113,7 +113,7 @@ public class CCharMovement : MonoBehaviour {
 		// Determine idle anim at destination 
 		if(dest_envelope != null) 
 			SetIdleAnimAtDestPos(CCharAnimation.GetAnimNameForCoverEnv(dest_envelope, m_CCharacter)); // Keep current state
-		else if(m_CCharacter.IsAwareOfEnemy() || m_CCharacter.GetCharType() == ECharTypes.MainChar)			
+		else if(m_CCharacter.IsAwareOfEnemy() || m_CCharacter.GetCharType() == ECharType.OPERATOR)			
 			SetIdleAnimAtDestPos(CCharAnimDefs.GetAnimName(ECharAnimations.IDLE_CROUCH, m_CCharacter));
 		else
 			SetIdleAnimAtDestPos(CCharAnimDefs.GetAnimName(ECharAnimations.IDLE_STAND, m_CCharacter));
@@ -346,7 +346,7 @@ public class CCharMovement : MonoBehaviour {
 	
 	// For: CLof::IsTargetHiddenByPartialCover()
 	//      CLofAi::IsNmeAimTargetHiddenBehindCover()
-	public Vector3 GetHeadPeekOffset(bool watcher)
+	public Vector3 GetHeadPeekOffset(bool watcher = true)
 	{
 		Vector3 head_peek_offset = Vector3.zero;
 				
@@ -570,7 +570,7 @@ public class CCharMovement : MonoBehaviour {
 		if(!CTurnManager.IsTurnModeActive())
 			return true;
 		// Main character with infinite distance enabled
-		if(m_CCharacter.GetCharType() == ECharTypes.MainChar && CLevelInit.InfiniteMoveDistEnabled())
+		if(m_CCharacter.GetCharType() == ECharType.OPERATOR && CLevelInit.InfiniteMoveDistEnabled())
 			return true;
 		
 		int curr_ap = m_CCharacter.GetCharDataComponent().GetCurrAP();

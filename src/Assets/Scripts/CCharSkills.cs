@@ -238,7 +238,7 @@ public class CCharSkills : MonoBehaviour
     
     public static int RefundPoints(CCharSkills.ECharSkills skill, string operatorName)
     {
-        int skillValue = Registry.RestoreInt("AT_CharSkill_" + operatorName + "_" + GetSkillStoreName(skill));       
+        int skillValue = RestoreSkill(skill, operatorName);
         StoreSkill(skill, operatorName, 0);
 
         int pointsRefunded = 0;

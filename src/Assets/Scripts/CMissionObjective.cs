@@ -39,7 +39,7 @@ public class CMissionObjective : MonoBehaviour
 		{
 			m_Active = CConditions.IsTrue(m_InitActiveOnCond);
 		}
-		if (m_Active && (m_InitActiveOnMode != CTransLevelData.ELevelMode.NOTDEF))
+		if (m_Active && (m_InitActiveOnMode != CTransLevelData.ELevelMode.NOT_DEF))
 		{
 			m_Active = (m_InitActiveOnMode == CTransLevelData.GetLevelMode());
 		}

@@ -1454,7 +1454,7 @@ public class CTools : MonoBehaviour
     {
         string screenShotName;
         string directory = Application.persistentDataPath + "/";
-        string gameStr = "_" + PlayerPrefs.GetInt("AT_GameStartedTimes", 1) + "_" + CTurnManager.GetCurrentTurn().ToString() + "_" +
+        string gameStr = "_" + Registry.RestoreInt("AT_GameStartedTimes", 1) + "_" + CTurnManager.GetCurrentTurn().ToString() + "_" +
             CLevelInit.GetCurrCampaignIdx().ToString() + CLevelInit.GetCurrLevelIdx().ToString() + "_";
 
         do

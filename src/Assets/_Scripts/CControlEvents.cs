@@ -6,7 +6,7 @@ public class CControlEvents : MonoBehaviour
 {
   static bool s_DebugMe = false;
 
-  public static void ProcessControlEvents (string event_name, int event_idx, bool state, Vector3 pos, int char_idx, string event_string = "")
+  public static void ProcessControlEvents (string event_name, int event_idx = 0, bool state = false, Vector3 pos = default(Vector3), int char_idx = -1, string event_string = "")
   {
     CCharStateManager state_manager = null;
     CCharData char_data = null;
@@ -448,7 +448,7 @@ public class CControlEvents : MonoBehaviour
 
       case "EquippingClickedListItem":
         {
-          CGUIEquip.SelectItem(event_idx);
+          CGUIEquipScreen.SelectItem(event_idx);
         }
         break;
 

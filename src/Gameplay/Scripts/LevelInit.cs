@@ -11,8 +11,17 @@ using System.Text.RegularExpressions;
 /// </summary>
 public enum EMissionDoneResult
 {
+	NONE,					// no result yet: the mission is in progress
+	IN_PROGRESS = NONE,
 	WON,
-	LOST
+	LOST,
+	WON_OPERATORS_REACHED_EXIT_ZONE,
+	WON_ALL_EXPLOSIVES_DEFUSED,
+	WON_MAIN_TARGET_KILLED,
+	WON_POSITION_HELD,
+	FAIL_OPERATOR_KILLED,
+	FAIL_ALL_OPERATORS_INCAPACITATED,
+	OBJECTIVE_FAILED
 }
 /// <summary>
 /// Number of different generated missions
@@ -24,6 +33,7 @@ public enum EGeneratedMissionType
 	ESCAPE_AND_EVASION,
 	HOLD_POSITION,
 	MOVE_THROUGH,
+	SEARCH_AND_DESTROY,
 	MAX
 }
 /// <summary>
@@ -313,7 +323,6 @@ public class CLevelInit : MonoBehaviour
 		CGUIFPSLabel.ResetStaticVars();
 		CGameEvents.ResetStaticVars();
 		CGUIEquipScreen.ResetStaticVars();
-		CGUIEquip.ResetStaticVars();
 		CGUIEnemyPanel.ResetStaticVars();
 		CGUIEnemyButton.ResetStaticVars();
 		CGUIEndTurn.ResetStaticVars();

@@ -1,4 +1,3 @@
-using Uniject;
 
 /// <summary>
 /// An implementation of the IInAppService interface that produces no sideffect.

@@ -1,4 +1,3 @@
-using EStrategy;
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using EStrategy;
 
 public class CCameraIdleFlyThru : MonoBehaviour
 {

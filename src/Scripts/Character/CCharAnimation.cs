@@ -203,7 +203,7 @@ public class CCharAnimation : MonoBehaviour
         }
     }
 
-	public static string GetAnimNameForCoverEnv(CCoverEnvelope cover_env, CCharacter chr)
+	public static string GetAnimNameForCoverEnv(CCoverEnvelope cover_env, CCharacter chr = null)
     {
         string cover_anim = string.Empty;
 
@@ -566,7 +566,7 @@ public class CCharAnimation : MonoBehaviour
                 }
                 else
                 {
-                    if (charType == ECharType.CHARTYPE_OPERATOR)
+                    if (charType == ECharType.OPERATOR)
                     {
                         if( idx == 0 )
                         {
@@ -649,7 +649,7 @@ public class CCharAnimation : MonoBehaviour
 				}
 				break;
 			case ECoverEnvelopeType.CET_MIDDLE_STAND:
-				if( charType == ECharType.CHARTYPE_OPERATOR )
+				if( charType == ECharType.OPERATOR )
 				{
 					if( idx == 0 )
 					{

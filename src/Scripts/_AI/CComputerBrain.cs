@@ -23,7 +23,7 @@ public class CComputerBrain : MonoBehaviour
 		int totalDoersAPCount = terroristList.Count * 2;
         foreach(CCharacter t in terroristList)
 		{
-			CAIComponent aiComp = t.GetAIComponent();
+			CCharAI aiComp = t.GetAIComponent();
 			aiComp.ResetStartTurnStates();
 		}
 		while(s_Instance.GetDoersCount() > 0)
@@ -34,7 +34,7 @@ public class CComputerBrain : MonoBehaviour
 			    yield return new WaitForSeconds(1);
 			processedDoersAPCount++;        
         	CGUITurnProgressBar.SetProgressBarValue((float)processedDoersAPCount / (float)totalDoersAPCount);
-            if(CLevelInit.GetMissionDoneState() != EMissionStates.NONE)
+            if(CLevelInit.GetMissionDoneState() != EMissionDoneResult.NONE)
                 yield break;
 
             CCharacter lastChar = s_Instance.m_LastProcessedCharacter;
@@ -49,7 +49,7 @@ public class CComputerBrain : MonoBehaviour
             s_Instance.GetDoersList();
 			processedDoersAPCount++;
         	CGUITurnProgressBar.SetProgressBarValue((float)processedDoersAPCount / (float)totalDoersAPCount);
-            if(CLevelInit.GetMissionDoneState() != EMissionStates.NONE)
+            if(CLevelInit.GetMissionDoneState() != EMissionDoneResult.NONE)
                 yield break;
 		}
         foreach(CCharacter chr in CCharacterManager.GetAliveTerroristsList())

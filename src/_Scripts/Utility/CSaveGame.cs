@@ -264,7 +264,7 @@ public class CSaveGame : MonoBehaviour
 					writer.WriteElementString("CharHidingObj", CTools.GetObjectScenePath(go));
 				}
 
-				if (character.GetCharType() == ECharacterType.E_HEADQUARTERS)
+				if (character.GetCharType() == ECharType.OPERATOR)
 				{
 					// Save inventory
 					for (int itemSlotIt = 0; itemSlotIt < 5; ++itemSlotIt)

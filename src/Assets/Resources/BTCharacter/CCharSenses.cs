@@ -125,7 +125,7 @@ public class CCharSenses
         float PosHeadHeight = c_PotentialHeadPosStand;
 
         Vector3 MyHeadPosition = m_Character.transform.position + PosHeadHeight * Vector3.up + m_CharacterMovement.GetHeadPeekOffset();
-        Vector3 OppoHeadPosition = opponent.transform.position + c_PotentialHeadPosStand * Vector3.up + opponent.GetMovementComponent().GetHeadPeekOffset();
+        Vector3 OppoHeadPosition = opponent.transform.position + c_PotentialHeadPosStand * Vector3.up + opponent.GetMovementComponent().GetHeadPeekOffset(false);
 
         Vector3 RayVec = OppoHeadPosition - MyHeadPosition;
         float RayVecLength = Mathf.Sqrt(RayVec.sqrMagnitude);

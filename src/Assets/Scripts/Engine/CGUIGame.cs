@@ -263,7 +263,7 @@ public class CGUIGame : MonoBehaviour {
 		return s_Instance.m_InventoryShown;
 	}
 	
-	public static void ToggleInfoText(bool show, EInfoTextType type) {
+	public static void ToggleInfoText(bool show, EInfoTextType type = EInfoTextType.NONE) {
 		if (show) {
 			switch (type) {
 			case EInfoTextType.CONFIRM_SWITCH_BACK:

@@ -262,7 +262,7 @@ public class CLoadGame : MonoBehaviour
                                         break;
 
                                     case "MortarFireActive":
-                                        CMortarExplosion.EnableMortarFire(reader.Value == "true", false);
+                                        CMortarExplosion.EnableMortarFire(bool.Parse(reader.Value), false);
                                         break;
 
                                     case "MortarZoneName":

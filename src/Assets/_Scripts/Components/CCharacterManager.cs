@@ -1116,7 +1116,7 @@ public class CCharacterManager : MonoBehaviour {
    }
 
 
-   public static void EnableEnemySelRing(bool enable, CCharacter enemy)
+   public static void EnableEnemySelRing(bool enable, CCharacter enemy = null)
    {
       if (s_ActiveEnemySelRing)
       {

@@ -254,7 +254,7 @@ public class CGUIArmory : MonoBehaviour
 			m_SelItemName.text	= CText.GetText(m_ShownItems[selItemIdx].m_ItemName);
 			m_SelItemDesc.text	= CText.GetText(m_ShownItems[selItemIdx].m_ItemDescription);
 			
-			if (m_ShownItems[selItemIdx].m_ItemType == EInvItemType.WEAPON)
+			if (m_ShownItems[selItemIdx].m_ItemType == EInvItemType.WEAPONS)
 			{
 				m_SelItemDesc.text += ("\n\n" + 
 										CWeaponData.GetWeaponTypeSpecsDescription(

@@ -131,7 +131,7 @@ public class CGUICharIngameTalk : MonoBehaviour
                 yield return new WaitForSeconds(2.5f);
             }
 
-            if (m_CurrentDialog.m_GameEventToRun != CGameEvents.EGameEvent.NONE  &&
+            if (m_CurrentDialog.m_GameEventToRun != EGameEvent.NONE  &&
                 m_CurrentDialog.m_RunEventBeforeNodeIdx == m_CurrentDialogNodeIdx)
             {
                 CGameEvents.ProcessGameEvents(m_CurrentDialog.m_GameEventToRun, m_CurrentDialog.m_GameEventStringPar, m_CurrentDialog.m_GameEventGOPar);

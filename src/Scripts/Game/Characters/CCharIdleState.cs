@@ -78,7 +78,7 @@ public class CCharIdleState : MonoBehaviour
         }
         else
         {
-            if (m_CCharacter.GetCharType() == ECharacterType.CT_OPERATOR && m_CCharacter.GetAIComponent().IsAwareOfEnemy())
+            if (m_CCharacter.GetCharType() == ECharType.OPERATOR && m_CCharacter.GetAIComponent().IsAwareOfEnemy())
             {
                 m_CCharMovement.SetIsStanding(false);
             }
@@ -93,7 +93,7 @@ public class CCharIdleState : MonoBehaviour
                 {
                     m_PlayingNotAwareIdleAnims = true;
 
-                    if (m_CCharacter.GetCharType() == ECharacterType.CT_OPERATOR)
+                    if (m_CCharacter.GetCharType() == ECharType.OPERATOR)
                     {
                         m_BasicAnimationName = CCharAnimDefs.GetAnimName(ECharAnimations.IDLE_STAND, m_CCharacter);
                     }

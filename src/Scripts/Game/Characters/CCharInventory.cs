@@ -27,7 +27,7 @@ public class CCharInventory : MonoBehaviour
             return; // PARANOID?        
         }
 
-        InventorySlotContent invContent;
+        InventorySlotContent invContent = new InventorySlotContent();
         invContent.itemType = item;
         invContent.itemCount = count;
         invContent.isUsed = true;
@@ -148,7 +148,7 @@ public class CCharInventory : MonoBehaviour
         return invCount;
     }
 
-    public void DestroyItem(string itemIntName, int count)
+    public void DestroyItem(string itemIntName, int count = 1)
     {       
         CInvItemDef currItem = CArmory.GetItemForName(itemIntName);
         
@@ -366,7 +366,7 @@ public class CCharInventory : MonoBehaviour
 
         foreach (CCharInventory inv in invs)
         {
-            if (inv.gameObject.GetComponent<CCharacter>().GetCharType() == ECharacterType.CT_OPERATOR)
+            if (inv.gameObject.GetComponent<CCharacter>().GetCharType() == ECharType.OPERATOR)
             {
                 inv.Reset();
             }
@@ -379,7 +379,7 @@ public class CCharInventory : MonoBehaviour
 
         foreach (CCharInventory inv in invs)
         {
-            if (inv.gameObject.GetComponent<CCharacter>().GetCharType() == ECharacterType.CT_OPERATOR)
+            if (inv.gameObject.GetComponent<CCharacter>().GetCharType() == ECharType.OPERATOR)
             {
                 if (!inv.gameObject.GetComponent<CCharacter>().StartsInSleepMode())
                 {
@@ -400,7 +400,7 @@ public class CCharInventory : MonoBehaviour
 
         foreach (CCharInventory inv in invs)
         {
-            if (inv.gameObject.GetComponent<CCharacter>().GetCharType() == ECharacterType.CT_OPERATOR)
+            if (inv.gameObject.GetComponent<CCharacter>().GetCharType() == ECharType.OPERATOR)
             {
                 InventorySlotContent slot = inv.GetSlotContent(0);
                 if (slot.isUsed)

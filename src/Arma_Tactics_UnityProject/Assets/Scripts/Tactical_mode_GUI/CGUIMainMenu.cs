@@ -16,6 +16,7 @@ public class CGUIMainMenu : MonoBehaviour
 		MISSION_LIST = 6,
 		MISSION_GENERATOR = 7,
 		GOOGLE_MENU = 8,
+		MODE_SELECTION = 9,
 	}
 	
 	private static CGUIMainMenu s_Instance = null;

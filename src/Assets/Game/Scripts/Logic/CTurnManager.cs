@@ -134,7 +134,7 @@ public class CTurnManager : MonoBehaviour
 
                 CValueStorage.Adjust();
 
-                CStats.AdjValue (EStats.TURNS_PLAYED, s_CurrentTurn);
+                CStats.AdjValue (EStats.TURNS_PLAYED, s_CurrentTurn, 0.0f, string.Empty, false);
 
                 m_CurrentTurnState = ETurnState.CHANGING_STATES;
 

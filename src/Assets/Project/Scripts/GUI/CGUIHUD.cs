@@ -50,6 +50,8 @@ public class CGUIHUD : MonoBehaviour
     {
         s_Instance = this;
 
+        m_OperatorButtons = GetComponentsInChildren<CGUIOperatorButton>(true);
+        Array.Sort(m_OperatorButtons, (a, b) => a.GetCharIdx().CompareTo(b.GetCharIdx()));
         AdjustGUISize();
 
         if (!CLevelInit.IsPlayableLvl())
@@ -462,7 +464,7 @@ public class CGUIHUD : MonoBehaviour
 
 
     // SHOW MISSION END TEXT
-    public static void ShowEndMissionText(bool show)
+    public static void ShowEndMissionText(bool show = true)
     {
         CGUIHUD.EnableHUDButtons(false);
 

@@ -199,7 +199,7 @@ public class CTriggerZone : MonoBehaviour
 			return;
 		
 		if ((m_InitedBy == ETriggerStarterType.PLAYER && CCharacterManager.GetActiveCharGO() == other.gameObject)
-			|| (m_InitedBy == ETriggerStarterType.OPERATOR && otherChar.GetCharType() == ECharType.PLAYER)
+			|| (m_InitedBy == ETriggerStarterType.OPERATOR && otherChar.GetCharType() == ECharType.OPERATOR)
 			|| (m_InitedBy == ETriggerStarterType.TERRORIST && otherChar.GetCharType() == ECharType.TERRORIST)
 			|| (m_InitedBy == ETriggerStarterType.ANYONE
 			|| m_InitedBy == ETriggerStarterType.ALL_OPERATORS)

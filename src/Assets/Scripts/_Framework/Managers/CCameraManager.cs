@@ -11,6 +11,9 @@ public class CCameraManager : MonoBehaviour {
     public const float MAX_CAMERA_RANGE = 45.0f;
     private const float MAX_CAMERA_RANGE_SQR = 45 * 45;
 
+    // How often action cameras are shown (options menu; saved by name in the registry)
+    public enum EActionCamProb { HIGH, LOW, NEVER }
+
     private Queue<CCharacter> m_CharToFocusOnList = new Queue<CCharacter>();
 
     private static CCameraStrategy s_CameraStrategy = null;

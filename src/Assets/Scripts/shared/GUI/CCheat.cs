@@ -1,5 +1,4 @@
 using UnityEngine;
-using Arma.Scripts.Shared.Achievements;
 using UnityEngine.SceneManagement;
 
 static class Cheat

@@ -141,6 +141,11 @@ public class CCoverEnvelope : MonoBehaviour
         return offset;
     }
 
+    public void OccupyByCharacter(CCharacter character)
+    {
+        OccupyByCharacter(character, GetOccupyIndexByHitPos(character.transform.position));
+    }
+
     public void OccupyByCharacter(CCharacter character, int pos)
     {
         m_PositionsOccupied[pos] = character;

@@ -54,13 +54,13 @@ public class CGUIOperatorButton : MonoBehaviour
 
         float alpha = 1.0f;
 
-        if (CCharacterManager.GetCharForIdx(m_CharIdx).GetCharState() == CCharacter.ECharStates.SLEEPING) {
+        if (CCharacterManager.GetCharForIdx(m_CharIdx).GetCharState() == ECharStates.SLEEPING) {
             gameObject.SetActive(false);
             return;
         }
 
         CCharacter character = CCharacterManager.GetCharForIdx(m_CharIdx);
-        if (character.GetCurrState() == CCharacter.ECharStates.SLEEPING) { gameObject.SetActive(false); return; }
+        if (character.GetCurrState() == ECharStates.SLEEPING) { gameObject.SetActive(false); return; }
 
         if (!gameObject.activeInHierarchy)
         { //we might activate and deactivate button if it's needed
@@ -70,7 +70,7 @@ public class CGUIOperatorButton : MonoBehaviour
                 return;
         }
 
-        bool isIncapacitated = (character.GetCurrState() == CCharacter.ECharStates.INCAPACITATED);
+        bool isIncapacitated = (character.GetCurrState() == ECharStates.INCAPACITATED);
         if (isIncapacitated != m_WasIncapacitated)
         {
             doFade = true;

@@ -1,0 +1,7 @@
+/// <summary>
+/// Level of a message logged with CDebug.Log.
+/// </summary>
+public enum ECdbgLevel
+{
+	Error
+}

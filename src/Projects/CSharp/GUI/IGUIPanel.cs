@@ -1,0 +1,7 @@
+/// <summary>
+/// A full-screen GUI panel (datapad, options) that can be closed.
+/// </summary>
+public interface IGUIPanel
+{
+    void Close();
+}

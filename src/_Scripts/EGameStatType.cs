@@ -1,0 +1,7 @@
+/// <summary>
+/// Which listing a statistic belongs to
+/// </summary>
+public enum EGameStatType
+{
+	LEVEL
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Kind of value a statistic holds (LABEL: a heading without value)
+/// </summary>
+public enum EGameStatValType
+{
+	INT,
+	FLOAT,
+	STRING,
+	BOOL,
+	LABEL
+}

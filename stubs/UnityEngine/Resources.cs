@@ -1,0 +1,181 @@
+// Stand-in for part of Unity: Resources and TextAsset. Loads the game's files copied next to the
+// assemblies, from any folder named Resources there: .xml/.txt/.bytes/.json as TextAsset, NAME.prefab (a JSON
+// description, below) as an inactive template GameObject. Anything else is absent: null.
+//
+// Prefab form: { "name": "_GameShouter",
+//                "components": [ { "type": "GameShouter" },
+//                                { "type": "UnityEngine.UI.Text", "fields": { "text": "" } } ],
+//                "children": [ { "name": "Text", ... } ] }
+// "components", "fields" and "children" are optional; a field value is a string, number, bool or
+// an enum value's name, set on a field or property of that name (public or not).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        private readonly byte[] m_Bytes;
+
+        internal TextAsset(string name, byte[] bytes)
+        {
+            this.name = name;
+            m_Bytes = bytes;
+        }
+
+        public string text { get { return new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF'); } }
+
+        public byte[] bytes { get { return m_Bytes; } }
+    }
+
+    public static class Resources
+    {
+        private static readonly string[] s_TextExtensions = { ".xml", ".txt", ".bytes", ".json" };
+        private static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+        private static string[] s_Roots;
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (!s_Loaded.TryGetValue(path, out Object asset) || Object.IsNull(asset))
+            {
+                asset = LoadFile(path);
+                s_Loaded[path] = asset;
+            }
+            if (asset is GameObject prefab && typeof(Component).IsAssignableFrom(systemTypeInstance))
+                return prefab.GetComponent(systemTypeInstance);
+            return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
+        }
+
+        /// <summary>Every folder named Resources under the assemblies' folder, as in Unity.</summary>
+        private static string[] Roots
+        {
+            get
+            {
+                if (s_Roots == null)
+                    s_Roots = Directory.GetDirectories(AppContext.BaseDirectory, "Resources", SearchOption.AllDirectories);
+                return s_Roots;
+            }
+        }
+
+        private static Object LoadFile(string path)
+        {
+            foreach (string root in Roots)
+            {
+                string file = Path.Combine(root, path);
+                if (File.Exists(file + ".prefab"))
+                {
+                    using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file + ".prefab")))
+                        return BuildPrefab(doc.RootElement, null);
+                }
+                foreach (string ext in s_TextExtensions)
+                    if (File.Exists(file + ext))
+                        return new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file + ext));
+            }
+            return null;
+        }
+
+        private static GameObject BuildPrefab(JsonElement desc, Transform parent)
+        {
+            var go = new GameObject(desc.GetProperty("name").GetString(), parent == null);
+            if (parent != null)
+            {
+                go.transform.m_Parent = parent;
+                parent.m_Children.Add(go.transform);
+            }
+            if (desc.TryGetProperty("components", out JsonElement components))
+            {
+                foreach (JsonElement cdesc in components.EnumerateArray())
+                {
+                    string typeName = cdesc.GetProperty("type").GetString();
+                    Type type = FindComponentType(typeName) ?? throw new ArgumentException("prefab " + go.name + ": no component type " + typeName);
+                    Component c = go.AddComponent(type);
+                    if (cdesc.TryGetProperty("fields", out JsonElement fields))
+                        foreach (JsonProperty field in fields.EnumerateObject())
+                            SetMember(c, field.Name, field.Value);
+                }
+            }
+            if (desc.TryGetProperty("children", out JsonElement children))
+                foreach (JsonElement child in children.EnumerateArray())
+                    BuildPrefab(child, go.transform);
+            return go;
+        }
+
+        private static Type FindComponentType(string name)
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (ReflectionTypeLoadException e)
+                {
+                    types = Array.FindAll(e.Types, t => t != null);
+                }
+                foreach (Type t in types)
+                    if ((t.FullName == name || t.Name == name && t.Namespace == null) && typeof(Component).IsAssignableFrom(t))
+                        return t;
+            }
+            return null;
+        }
+
+        private static void SetMember(Component target, string name, JsonElement value)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo field = t.GetField(name, flags | BindingFlags.DeclaredOnly);
+                if (field != null)
+                {
+                    field.SetValue(target, Convert(value, field.FieldType));
+                    return;
+                }
+                PropertyInfo prop = t.GetProperty(name, flags | BindingFlags.DeclaredOnly);
+                if (prop != null && prop.CanWrite)
+                {
+                    prop.SetValue(target, Convert(value, prop.PropertyType));
+                    return;
+                }
+            }
+            throw new ArgumentException("prefab: " + target.GetType().Name + " has no field " + name);
+        }
+
+        private static object Convert(JsonElement value, Type type)
+        {
+            if (type.IsEnum)
+                return Enum.Parse(type, value.GetString());
+            if (type == typeof(string))
+                return value.GetString();
+            if (type == typeof(bool))
+                return value.GetBoolean();
+            return System.Convert.ChangeType(value.GetDouble(), type, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        //------------------------------------------------------------------------------------
+
+        /// <summary>All objects of the type, inactive ones and loaded prefabs included.</summary>
+        public static Object[] FindObjectsOfTypeAll(Type type)
+        {
+            List<Object> found = EngineLoop.FindObjects(type, true);
+            var result = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(result);
+            return result;
+        }
+
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object { return (T[])FindObjectsOfTypeAll(typeof(T)); }
+
+        /// <summary>Nothing to unload here.</summary>
+        public static void UnloadUnusedAssets() { }
+
+        internal static void Reset() { s_Loaded.Clear(); }
+    }
+}
