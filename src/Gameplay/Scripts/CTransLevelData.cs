@@ -53,6 +53,8 @@ public class CTransLevelData : MonoBehaviour
 
 		s_Instance = this;
 		DontDestroyOnLoad(gameObject);
+
+		Debug.Log("CTransLevelData: created");
 	}
 
 	void OnDestroy()

@@ -157,6 +157,7 @@ public class CLoaderScene : MonoBehaviour
                 if (Application.CanStreamedLevelBeLoaded(internalLevelName))
                 {
                     LoadLevel(internalLevelName);
+                    yield break;
                 }
 
                 GameShouter.SayError(CText.GetText("ERROR")
