@@ -1,13 +1,14 @@
 // Stand-in for part of Unity: Resources and TextAsset. Loads the game's files copied next to the
 // assemblies, from any folder named Resources there: .xml/.txt/.bytes/.json as TextAsset, NAME.prefab (a JSON
-// description, below) as an inactive template GameObject. Anything else is absent: null.
+// description, below) as an inactive template GameObject, NAME.mat (a blank placeholder file: art is not shipped)
+// as a plain Material of that name. Anything else is absent: null.
 //
 // Prefab form: { "name": "_GameShouter",
 //                "components": [ { "type": "GameShouter" },
 //                                { "type": "UnityEngine.UI.Text", "fields": { "text": "" } } ],
 //                "children": [ { "name": "Text", ... } ] }
-// "components", "fields" and "children" are optional; a field value is a string, number, bool or
-// an enum value's name, set on a field or property of that name (public or not).
+// "active" (false: saved inactive), "components", "fields" and "children" are optional; a field value is a string, number, bool or
+// an enum value's name, or [x, y, z] for a Vector3, set on a field or property of that name (public or not).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -75,6 +76,8 @@ namespace UnityEngine
                     using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file + ".prefab")))
                         return BuildPrefab(doc.RootElement, null);
                 }
+                if (File.Exists(file + ".mat"))
+                    return new Material(Shader.Find("Standard")) { name = Path.GetFileName(path) };
                 foreach (string ext in s_TextExtensions)
                     if (File.Exists(file + ext))
                         return new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file + ext));
@@ -90,6 +93,8 @@ namespace UnityEngine
                 go.transform.m_Parent = parent;
                 parent.m_Children.Add(go.transform);
             }
+            if (desc.TryGetProperty("active", out JsonElement active))
+                go.m_ActiveSelf = active.GetBoolean();
             if (desc.TryGetProperty("components", out JsonElement components))
             {
                 foreach (JsonElement cdesc in components.EnumerateArray())
@@ -157,6 +162,8 @@ namespace UnityEngine
                 return value.GetString();
             if (type == typeof(bool))
                 return value.GetBoolean();
+            if (type == typeof(Vector3))
+                return new Vector3(value[0].GetSingle(), value[1].GetSingle(), value[2].GetSingle());
             return System.Convert.ChangeType(value.GetDouble(), type, System.Globalization.CultureInfo.InvariantCulture);
         }
 

@@ -1,0 +1,30 @@
+using UnityEngine;
+using Xunit;
+
+namespace ArmaTactics.Tests
+{
+    public class InputTests
+    {
+        [Fact]
+        public void TapOnAnotherOperatorMakesHimTheActiveOne()
+        {
+            CCharacter first = null, second = null;
+            LevelScene.Load(chars =>
+            {
+                first = LevelScene.AddCharacter(chars, "Operator1", ECharType.OPERATOR, new Vector3(0f, 0f, 0f));
+                second = LevelScene.AddCharacter(chars, "Operator2", ECharType.OPERATOR, new Vector3(3f, 0f, 2f));
+            });
+            Assert.Equal(first, CCharacterManager.GetActiveChar());
+
+            // Where the player sees the second operator on the screen of the level's camera
+            Vector3 onScreen = CCameraManager.GetStrategyCamCamComp().WorldToScreenPoint(second.transform.position + Vector3.up);
+            Input.SetMousePosition(onScreen);
+            Input.SetMouseButton(0, true);
+            EngineHost.Step();
+            Input.SetMouseButton(0, false);
+            LevelScene.RunUntil(() => CCharacterManager.GetActiveChar() != first);
+
+            Assert.Equal(second, CCharacterManager.GetActiveChar());
+        }
+    }
+}
