@@ -8,7 +8,9 @@
 //                                { "type": "UnityEngine.UI.Text", "fields": { "text": "" } } ],
 //                "children": [ { "name": "Text", ... } ] }
 // "active" (false: saved inactive), "components", "fields" and "children" are optional; a field value is a string, number, bool or
-// an enum value's name, or [x, y, z] for a Vector3, set on a field or property of that name (public or not).
+// an enum value's name, [x, y, z] for a Vector3, a list of values for an array, or { "ref": "Child/Path" } for an object of
+// the same prefab named by its path from the prefab root (that GameObject, or its component of the field's type), set on a
+// field or property of that name (public or not).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -74,7 +76,15 @@ namespace UnityEngine
                 if (File.Exists(file + ".prefab"))
                 {
                     using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file + ".prefab")))
-                        return BuildPrefab(doc.RootElement, null);
+                    {
+                        var fieldSets = new List<(Component, JsonElement)>();
+                        GameObject prefab = BuildPrefab(doc.RootElement, null, fieldSets);
+                        // Fields once the whole prefab is built: a ref may name any object of it.
+                        foreach ((Component c, JsonElement fields) in fieldSets)
+                            foreach (JsonProperty field in fields.EnumerateObject())
+                                SetMember(c, field.Name, field.Value, prefab);
+                        return prefab;
+                    }
                 }
                 if (File.Exists(file + ".mat"))
                     return new Material(Shader.Find("Standard")) { name = Path.GetFileName(path) };
@@ -85,7 +95,7 @@ namespace UnityEngine
             return null;
         }
 
-        private static GameObject BuildPrefab(JsonElement desc, Transform parent)
+        private static GameObject BuildPrefab(JsonElement desc, Transform parent, List<(Component, JsonElement)> fieldSets)
         {
             var go = new GameObject(desc.GetProperty("name").GetString(), parent == null);
             if (parent != null)
@@ -103,13 +113,12 @@ namespace UnityEngine
                     Type type = FindComponentType(typeName) ?? throw new ArgumentException("prefab " + go.name + ": no component type " + typeName);
                     Component c = go.AddComponent(type);
                     if (cdesc.TryGetProperty("fields", out JsonElement fields))
-                        foreach (JsonProperty field in fields.EnumerateObject())
-                            SetMember(c, field.Name, field.Value);
+                        fieldSets.Add((c, fields));
                 }
             }
             if (desc.TryGetProperty("children", out JsonElement children))
                 foreach (JsonElement child in children.EnumerateArray())
-                    BuildPrefab(child, go.transform);
+                    BuildPrefab(child, go.transform, fieldSets);
             return go;
         }
 
@@ -133,7 +142,7 @@ namespace UnityEngine
             return null;
         }
 
-        private static void SetMember(Component target, string name, JsonElement value)
+        private static void SetMember(Component target, string name, JsonElement value, GameObject prefab)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             for (Type t = target.GetType(); t != null; t = t.BaseType)
@@ -141,21 +150,34 @@ namespace UnityEngine
                 FieldInfo field = t.GetField(name, flags | BindingFlags.DeclaredOnly);
                 if (field != null)
                 {
-                    field.SetValue(target, Convert(value, field.FieldType));
+                    field.SetValue(target, Convert(value, field.FieldType, prefab));
                     return;
                 }
                 PropertyInfo prop = t.GetProperty(name, flags | BindingFlags.DeclaredOnly);
                 if (prop != null && prop.CanWrite)
                 {
-                    prop.SetValue(target, Convert(value, prop.PropertyType));
+                    prop.SetValue(target, Convert(value, prop.PropertyType, prefab));
                     return;
                 }
             }
             throw new ArgumentException("prefab: " + target.GetType().Name + " has no field " + name);
         }
 
-        private static object Convert(JsonElement value, Type type)
+        private static object Convert(JsonElement value, Type type, GameObject prefab)
         {
+            if (value.ValueKind == JsonValueKind.Object)
+            {
+                string path = value.GetProperty("ref").GetString();
+                GameObject go = prefab.transform.Find(path)?.gameObject ?? throw new ArgumentException("prefab " + prefab.name + ": no object " + path);
+                return type.IsInstanceOfType(go) ? go : go.GetComponent(type) ?? throw new ArgumentException("prefab " + prefab.name + ": " + path + " has no " + type.Name);
+            }
+            if (type.IsArray)
+            {
+                Array array = Array.CreateInstance(type.GetElementType(), value.GetArrayLength());
+                for (int i = 0; i < array.Length; i++)
+                    array.SetValue(Convert(value[i], type.GetElementType(), prefab), i);
+                return array;
+            }
             if (type.IsEnum)
                 return Enum.Parse(type, value.GetString());
             if (type == typeof(string))

@@ -26,6 +26,7 @@ namespace ArmaTactics.Tests
 
             // What the end of the mission intro does: the level runs, the player's turn.
             CLevelInit.SetLevelReadyToRun(true);
+            CLevelInit.SetTimePlayerGotControls(Time.time);
             CTurnManager.InitTurnState(ETurnState.WAITING_FOR_PLR_ACTION);
             RunUntil(() => CCharacterManager.GetActiveCharIdx() != -1);
             EngineHost.Step(30); // the activation's camera move and walk range
