@@ -26,8 +26,6 @@ namespace UnityEngine
             set { m_GameObject.tag = value; }
         }
 
-        public bool CompareTag(string tag) { return m_GameObject.tag == tag; }
-
         /// <summary>Called by the frame loop once a frame on a built-in component of an active object.</summary>
         internal virtual void EngineUpdate() { }
 

@@ -125,10 +125,5 @@ namespace InControl
                 s_Devices.Add(device);
             }
         }
-
-        public static void DetachDevice(InputDevice device)
-        {
-            s_Devices.Remove(device);
-        }
     }
 }

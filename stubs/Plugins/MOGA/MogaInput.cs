@@ -80,13 +80,6 @@ public class MogaInput : MonoBehaviour
         s_PocketVersion = pocketVersion;
     }
 
-    public static void Disconnect()
-    {
-        s_Connected = false;
-        s_HeldKeys.Clear();
-        s_AxisValues.Clear();
-    }
-
     /// <summary>Presses or releases a controller key (its MOGA code); a press is read as down by the next frame.</summary>
     public static void SetKey(int mogaKey, bool held)
     {
