@@ -44,7 +44,8 @@ namespace UnityEngine
 
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 
-        public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+        /// <summary>A desktop player on a network (nothing is sent from here: the analytics stand-ins keep their events).</summary>
+        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
         public static int targetFrameRate { get; set; } = -1;
 

@@ -120,6 +120,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(componentType, true);
             c.m_GameObject = this;
             m_Components.Add(c);
+            EngineClone.InitSerializedCollections(c);
             if (c is MonoBehaviour mb && activeInHierarchy)
                 mb.EngineActivate();
             return c;

@@ -1,6 +1,6 @@
-// Stand-in for part of Unity: Input (keys, mouse, axes and touches). Nothing is pressed unless a
-// test or the player sets it with the Set* methods; a key or button is "down"/"up" during the
-// frame after it changed.
+// Stand-in for part of Unity: Input (keys, mouse, axes, touches and the names of the controllers plugged in).
+// Nothing is pressed or plugged in unless a test or the player sets it with the Set* and Attach* methods; a key
+// or button is "down"/"up" during the frame after it changed.
 using System;
 using System.Collections.Generic;
 
@@ -55,6 +55,7 @@ namespace UnityEngine
         private static readonly HashSet<int> s_ButtonsBefore = new HashSet<int>();
         private static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
         private static Touch[] s_Touches = new Touch[0];
+        private static readonly List<string> s_JoystickNames = new List<string>();
 
         //------------------------------------------------------------------------------------
         // Set by a test or the player
@@ -81,6 +82,9 @@ namespace UnityEngine
 
         public static void SetTouches(params Touch[] touches) { s_Touches = touches; }
 
+        /// <summary>A controller plugged in (InControl's InputManager.AttachDevice calls this).</summary>
+        public static void AttachJoystick(string name) { s_JoystickNames.Add(name); }
+
         internal static void EndFrame()
         {
             s_KeysBefore.Clear();
@@ -96,6 +100,7 @@ namespace UnityEngine
             EndFrame();
             s_Axes.Clear();
             s_Touches = new Touch[0];
+            s_JoystickNames.Clear();
             mousePosition = Vector3.zero;
         }
 
@@ -131,6 +136,8 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return !s_Buttons.Contains(button) && s_ButtonsBefore.Contains(button); }
 
         public static Vector3 mousePosition { get; private set; }
+
+        public static string[] GetJoystickNames() { return s_JoystickNames.ToArray(); }
 
         public static float GetAxis(string axisName)
         {

@@ -155,7 +155,10 @@ namespace UnityEngine
             root.name = source.name + "(Clone)";
             foreach (var pair in map)
                 if (pair.Key is Component from && !(from is Transform))
+                {
                     CopyFields(from, (Component)pair.Value, map);
+                    InitSerializedCollections((Component)pair.Value);
+                }
             foreach (GameObject go in GameObject.HierarchyOf(root))
                 if (go.activeInHierarchy)
                     foreach (Component c in go.m_Components.ToArray())
@@ -190,6 +193,25 @@ namespace UnityEngine
             foreach (Transform child in from.transform.m_Children)
                 CopyObjects(child.gameObject, to.transform, map);
             return to;
+        }
+
+        /// <summary>As Unity deserializes a behaviour: its serialized arrays and Lists (public or [SerializeField], of
+        /// serializable elements) are empty, never null.</summary>
+        public static void InitSerializedCollections(Component c)
+        {
+            if (!(c is MonoBehaviour))
+                return;
+            for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(c_Fields))
+                {
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.IsNotSerialized || f.GetValue(c) != null)
+                        continue;
+                    bool isList = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+                    Type element = f.FieldType.IsArray && f.FieldType.GetArrayRank() == 1 ? f.FieldType.GetElementType() : isList ? f.FieldType.GetGenericArguments()[0] : null;
+                    if (element == null || !(element.IsValueType || element.IsSerializable || typeof(Object).IsAssignableFrom(element)))
+                        continue;
+                    f.SetValue(c, isList ? Activator.CreateInstance(f.FieldType) : Array.CreateInstance(element, 0));
+                }
         }
 
         private static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)

@@ -1,6 +1,6 @@
 // Stand-in for InControl: InputManager, InputDevice, InputControl and InputControlType.
-// No controller is connected unless a test attaches one (InputManager.AttachDevice); with none, ActiveDevice is
-// InputDevice.Null, which has no controls and reads zero. A test moves a control with InputControl.SetValue.
+// No controller is connected unless a test attaches one (InputManager.AttachDevice, which plugs it into Unity's
+// Input.GetJoystickNames); with none, ActiveDevice is InputDevice.Null, which has no controls and reads zero. A test moves a control with InputControl.SetValue.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -112,17 +112,22 @@ namespace InControl
     {
         static readonly List<InputDevice> s_Devices = new List<InputDevice>();
 
-        /// <summary>The device used last: the last one attached, or InputDevice.Null.</summary>
+        /// <summary>The device used last: the last one attached while plugged in (the engine's reset unplugs all), or InputDevice.Null.</summary>
         public static InputDevice ActiveDevice
         {
-            get { return s_Devices.Count > 0 ? s_Devices[s_Devices.Count - 1] : InputDevice.Null; }
+            get { return s_Devices.Count > 0 && Input.GetJoystickNames().Length > 0 ? s_Devices[s_Devices.Count - 1] : InputDevice.Null; }
         }
 
         public static void AttachDevice(InputDevice device)
         {
+            if (Input.GetJoystickNames().Length == 0)
+            {
+                s_Devices.Clear();
+            }
             if (!s_Devices.Contains(device))
             {
                 s_Devices.Add(device);
+                Input.AttachJoystick(device.Name);
             }
         }
     }

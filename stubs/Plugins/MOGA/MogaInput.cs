@@ -1,6 +1,7 @@
 // Stand-in for the MOGA controller plug-in (MogaInput): Unity key codes and axis names are mapped to the
 // controller's own codes by RegisterInputKey/RegisterInputAxis. No controller is connected unless a test
 // calls Connect; a test then presses keys and moves axes by the controller's codes (SetKey, SetAxis).
+// GetJoystickNames lists the other controllers plugged in (Unity's Input.GetJoystickNames) beside a connected MOGA.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -39,11 +40,12 @@ public class MogaInput : MonoBehaviour
 
     public static string[] GetJoystickNames()
     {
-        if (!s_Connected)
+        var names = new List<string>(Input.GetJoystickNames());
+        if (s_Connected)
         {
-            return new string[0];
+            names.Insert(0, s_PocketVersion ? "MOGA" : "MOGA Pro");
         }
-        return new string[] { s_PocketVersion ? "MOGA" : "MOGA Pro" };
+        return names.ToArray();
     }
 
     public static float GetAxis(string axis)

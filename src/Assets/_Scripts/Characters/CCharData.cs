@@ -107,8 +107,8 @@ public class CCharData : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds or subtracts action points, kept between 0 and the maximum; refreshGUI updates the character's AP ring
-    /// and the operator buttons.
+    /// Adds or subtracts action points, kept between 0 and the maximum; refreshGUI updates the AP ring (only an
+    /// operator has one) and the operator buttons.
     /// </summary>
     public void AdjustCurrAP(int adjustment, bool refreshGUI = false)
     {
@@ -117,7 +117,7 @@ public class CCharData : MonoBehaviour
         if (refreshGUI)
         {
             CCharRing ring = gameObject.GetComponent<CCharRing>();
-            if (ring)
+            if (ring && m_CharType == ECharType.OPERATOR)
             {
                 ring.RefreshAPRing();
             }
