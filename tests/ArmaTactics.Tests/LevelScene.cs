@@ -27,7 +27,7 @@ namespace ArmaTactics.Tests
             // What the end of the mission intro does: the level runs, the player's turn.
             CLevelInit.SetLevelReadyToRun(true);
             CLevelInit.SetTimePlayerGotControls(Time.time);
-            CTurnManager.InitTurnState(ETurnState.WAITING_FOR_PLR_ACTION);
+            CTurnManager.EnableTurnMode(true);
             RunUntil(() => CCharacterManager.GetActiveCharIdx() != -1);
             EngineHost.Step(30); // the activation's camera move and walk range
 
@@ -50,6 +50,7 @@ namespace ArmaTactics.Tests
             manager.AddComponent<CLevelInit>().enabled = false;
             manager.AddComponent<CCharacterManager>();
             manager.AddComponent<CTurnManager>();
+            manager.AddComponent<CComputerBrain>();
             manager.AddComponent<CCameraManager>();
             manager.AddComponent<CInput>();
             manager.AddComponent<CControls>();
