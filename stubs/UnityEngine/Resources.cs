@@ -1,7 +1,8 @@
 // Stand-in for part of Unity: Resources and TextAsset. Loads the game's files copied next to the
 // assemblies, from any folder named Resources there: .xml/.txt/.bytes/.json as TextAsset, NAME.prefab (a JSON
 // description, below) as an inactive template GameObject, NAME.mat (a blank placeholder file: art is not shipped)
-// as a plain Material of that name. Anything else is absent: null.
+// as a plain Material of that name, NAME.wav (blank placeholder) as a silent AudioClip and NAME.png (blank placeholder)
+// as a blank Texture2D of that name. Anything else is absent: null.
 //
 // Prefab form: { "name": "_GameShouter",
 //                "components": [ { "type": "GameShouter" },
@@ -10,7 +11,7 @@
 // "active" (false: saved inactive), "components", "fields" and "children" are optional; a field value is a string, number, bool or
 // an enum value's name, [x, y, z] for a Vector3, a list of values for an array, or { "ref": "Child/Path" } for an object of
 // the same prefab named by its path from the prefab root (that GameObject, or its component of the field's type), set on a
-// field or property of that name (public or not).
+// field or property of that name (public or not); { "res": "Sounds/Name" } names a resource by its path (Resources.Load of it).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -88,6 +89,10 @@ namespace UnityEngine
                 }
                 if (File.Exists(file + ".mat"))
                     return new Material(Shader.Find("Standard")) { name = Path.GetFileName(path) };
+                if (File.Exists(file + ".wav"))
+                    return new AudioClip { name = Path.GetFileName(path) };
+                if (File.Exists(file + ".png"))
+                    return new Texture2D { name = Path.GetFileName(path) };
                 foreach (string ext in s_TextExtensions)
                     if (File.Exists(file + ext))
                         return new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file + ext));
@@ -165,6 +170,8 @@ namespace UnityEngine
 
         private static object Convert(JsonElement value, Type type, GameObject prefab)
         {
+            if (value.ValueKind == JsonValueKind.Object && value.TryGetProperty("res", out JsonElement res))
+                return Load(res.GetString(), type);
             if (value.ValueKind == JsonValueKind.Object)
             {
                 string path = value.GetProperty("ref").GetString();

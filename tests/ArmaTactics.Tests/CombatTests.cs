@@ -29,5 +29,34 @@ namespace ArmaTactics.Tests
             Assert.Equal(1, CStats.GetIntStatVal(EStats.OPERATORS_TIMES_FIRED));
             Assert.Equal(1, CStats.GetIntStatVal(EStats.TERRORISTS_TIMES_HIT));
         }
+
+        [Fact]
+        public void LevelStartFillsTheArmoryAndAThrownGrenadeHurtsATerroristInItsRadius()
+        {
+            CCharacter op = null, terrorist = null;
+            LevelScene.Load(chars =>
+            {
+                Resources.FindObjectsOfTypeAll<CLevelInit>()[0].enabled = true; // the level's own start, which fills the armory
+                new GameObject("Ground").AddComponent<BoxCollider>().size = new Vector3(40f, 0.1f, 40f);
+                op = LevelScene.AddCharacter(chars, "Operator1", ECharType.OPERATOR, new Vector3(0f, 0f, 0f));
+                terrorist = LevelScene.AddCharacter(chars, "Terrorist1", ECharType.TERRORIST, new Vector3(0f, 0f, 6f));
+                terrorist.GetComponent<CCharData>().m_MaxHP = 400;
+            });
+            Assert.Equal(CArmory.ItemNames.Length, CArmory.GetArmoryItemCount(EInvItemType.NOTDEF));
+            CCharData target = terrorist.GetCharDataComponent();
+
+            op.GetInventoryComponent().StoreItem("FragGrenade", 1); // as the equip screen equips it
+            // What the grenade button's "ThrowGrenade" asks of the operator once the spot is picked
+            TCharAction act = new TCharAction();
+            act.Action = ECharActions.THROW_GRENADE;
+            act.Destination = terrorist.transform.position + Vector3.left;
+            act.Parameter = (int)EGrenades.FRAGMENTATION;
+            act.ItemToRemoveFromInv = "FragGrenade";
+            act.APCost = op.GetCharDataComponent().GetCurrentActionAPCost(true);
+            CCharacterManager.GetActiveCharActionManagerComp().InitAction(act);
+            LevelScene.RunUntil(() => target.GetHP() < target.GetMaxHP());
+
+            Assert.Equal(0, op.GetInventoryComponent().GetItemCount("FragGrenade"));
+        }
     }
 }
