@@ -1,17 +1,19 @@
 // Stand-in for part of Unity: Resources and TextAsset. Loads the game's files copied next to the
 // assemblies, from any folder named Resources there: .xml/.txt/.bytes/.json as TextAsset, NAME.prefab (a JSON
 // description, below) as an inactive template GameObject, NAME.mat (a blank placeholder file: art is not shipped)
-// as a plain Material of that name. Anything else is absent: null.
+// as a plain Material of that name, NAME.wav (blank placeholder) as a silent AudioClip and NAME.png (blank placeholder)
+// as a blank Texture2D of that name. Anything else is absent: null.
 //
 // Prefab form: { "name": "_GameShouter",
 //                "components": [ { "type": "GameShouter" },
 //                                { "type": "UnityEngine.UI.Text", "fields": { "text": "" } } ],
 //                "children": [ { "name": "Text", ... } ] }
-// "active" (false: saved inactive), "components", "fields" and "children" are optional; a field value is a string, number, bool or
-// an enum value's name, [x, y, z] for a Vector3, a list of values for an array, or { "ref": "Child/Path" } for an object of
+// "active" (false: saved inactive), "tag", "components", "fields" and "children" are optional; a field value is a string, number, bool or
+// an enum value's name, [x, y, z] for a Vector3, a list of values for an array or List, or { "ref": "Child/Path" } for an object of
 // the same prefab named by its path from the prefab root (that GameObject, or its component of the field's type), set on a
-// field or property of that name (public or not).
+// field or property of that name (public or not); { "res": "Sounds/Name" } names a resource by its path (Resources.Load of it).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -88,6 +90,10 @@ namespace UnityEngine
                 }
                 if (File.Exists(file + ".mat"))
                     return new Material(Shader.Find("Standard")) { name = Path.GetFileName(path) };
+                if (File.Exists(file + ".wav"))
+                    return new AudioClip { name = Path.GetFileName(path) };
+                if (File.Exists(file + ".png"))
+                    return new Texture2D { name = Path.GetFileName(path) };
                 foreach (string ext in s_TextExtensions)
                     if (File.Exists(file + ext))
                         return new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file + ext));
@@ -105,6 +111,8 @@ namespace UnityEngine
             }
             if (desc.TryGetProperty("active", out JsonElement active))
                 go.m_ActiveSelf = active.GetBoolean();
+            if (desc.TryGetProperty("tag", out JsonElement tag))
+                go.tag = tag.GetString();
             if (desc.TryGetProperty("components", out JsonElement components))
             {
                 foreach (JsonElement cdesc in components.EnumerateArray())
@@ -165,6 +173,8 @@ namespace UnityEngine
 
         private static object Convert(JsonElement value, Type type, GameObject prefab)
         {
+            if (value.ValueKind == JsonValueKind.Object && value.TryGetProperty("res", out JsonElement res))
+                return Load(res.GetString(), type);
             if (value.ValueKind == JsonValueKind.Object)
             {
                 string path = value.GetProperty("ref").GetString();
@@ -177,6 +187,13 @@ namespace UnityEngine
                 for (int i = 0; i < array.Length; i++)
                     array.SetValue(Convert(value[i], type.GetElementType(), prefab), i);
                 return array;
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                IList list = (IList)Activator.CreateInstance(type);
+                foreach (JsonElement item in value.EnumerateArray())
+                    list.Add(Convert(item, type.GetGenericArguments()[0], prefab));
+                return list;
             }
             if (type.IsEnum)
                 return Enum.Parse(type, value.GetString());

@@ -1,13 +1,12 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace ArmaTactics.Tests
 {
     /// <summary>
     /// A small level scene as the game's level scenes hold it: the general manager with the level's managers, the
-    /// music, the control hints, and the characters under "_Characters" (assembled as CCharacterCreator does). The
-    /// rest (camera, HUD, weapons, effects) the game loads itself from the plain prefabs in Resources.
+    /// control hints, and the characters under "_Characters" (made as CCharacterCreator does). The
+    /// rest (camera, HUD, music, weapons, effects) the game loads itself from the plain prefabs in Resources.
     /// </summary>
     public static class LevelScene
     {
@@ -55,14 +54,6 @@ namespace ArmaTactics.Tests
             manager.AddComponent<CControls>();
             manager.AddComponent<CCharDestGhost>();
 
-            GameObject music = Inactive("_Music");
-            GameObject track = Child(music, "Track");
-            track.AddComponent<AudioSource>();
-            CMusic jukebox = music.AddComponent<CMusic>();
-            jukebox.m_AmbientTracks = new List<GameObject> { track };
-            jukebox.m_ActionTracks = new List<GameObject> { track };
-            jukebox.m_MissionFailedTrack = jukebox.m_MissionSuccessTrack = track;
-
             GameObject hints = Inactive("_CtrlHints");
             CGUICtrlHints ctrlHints = hints.AddComponent<CGUICtrlHints>();
             ctrlHints.m_HintImage = hints.AddComponent<UISprite>();
@@ -72,32 +63,23 @@ namespace ArmaTactics.Tests
             addCharacters(characters);
 
             manager.SetActive(true);
-            music.SetActive(true);
             hints.SetActive(true);
             characters.SetActive(true);
         }
 
-        /// <summary>A character as CCharacterCreator.CreateFromWizard assembles one, with the model's parts the code looks up.</summary>
+        /// <summary>A character as CCharacterCreator.CreateFromWizard makes one in the editor: the shipped model (operator or
+        /// African militia) with the character's scripts, its blob shadow, FOW revealer and ragdoll.</summary>
         public static CCharacter AddCharacter(GameObject characters, string name, ECharType type, Vector3 position)
         {
-            GameObject go = Child(characters, name);
-            go.tag = type == ECharType.OPERATOR ? "CharacterOperator" : "CharacterTerrorist";
+            bool op = type == ECharType.OPERATOR;
+            GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(op ? "Prefabs/Characters/Soldier_Anim" : "Prefabs/Characters/NigerSoldier_Anim"));
+            go.transform.parent = characters.transform;
+            go.name = name;
+            go.tag = op ? "CharacterOperator" : "CharacterTerrorist";
             go.transform.position = position;
-
-            Child(go, "Body").AddComponent<MeshRenderer>();
-            Child(go, "Heads").AddComponent<MeshRenderer>();
-            GameObject hips = Child(go, "Hips");
-            foreach (string side in new[] { "Right", "Left" })
-                Child(Child(hips, side + "UpLeg"), side + "Leg");
-            GameObject spine2 = Child(Child(Child(hips, "Spine"), "Spine1"), "Spine2");
-            Child(Child(spine2, "Neck"), "Head");
-            foreach (string side in new[] { "Right", "Left" })
-                Child(Child(Child(Child(spine2, side + "Shoulder"), side + "Arm"), side + "ForeArm"), side + "Hand");
-            go.AddComponent<Animation>();
 
             Child(go, "Pivot").AddComponent<CCharCameraPivot>();
             go.AddComponent<NavMeshAgent>();
-            Child(go, "BlobShadow").AddComponent<MeshRenderer>();
             go.AddComponent<CCharVisAdjust>().m_CharVariant = CCharVisAdjust.ECharacterVariant.KEEP_CURRENT;
             go.AddComponent<CCharMovement>();
             go.AddComponent<CCharStateManager>();
@@ -120,13 +102,23 @@ namespace ArmaTactics.Tests
             go.AddComponent<CCharAI>();
             go.AddComponent<CCharWeaponManager>();
             CCharacter character = go.AddComponent<CCharacter>();
+            GameObject shadow = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Characters/Soldier_shadow_fixed"));
+            shadow.transform.parent = go.transform;
+            shadow.name = "BlobShadow";
             go.AddComponent<CPhysicalLayers>().m_Character = true;
+            if (op)
+            {
+                FOWRevealer revealer = Child(go, "FOW Revealer").AddComponent<FOWRevealer>();
+                revealer.range = new Vector2(2.0f, 26.0f);
+                revealer.lineOfSightCheck = FOWSystem.LOSChecks.EveryUpdate;
+            }
 
             CapsuleCollider coll = go.AddComponent<CapsuleCollider>();
             coll.radius = 0.4f;
             coll.height = 2.14f;
             coll.center = new Vector3(0.0f, 0.81f, 0.05f);
             coll.isTrigger = true;
+            CRagdollCreator.WizardCreateRagdoll(go);
             return character;
         }
 
