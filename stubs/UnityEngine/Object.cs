@@ -195,8 +195,8 @@ namespace UnityEngine
             return to;
         }
 
-        /// <summary>As Unity deserializes a behaviour: its serialized arrays and Lists (public or [SerializeField], of
-        /// serializable elements) are empty, never null.</summary>
+        /// <summary>As Unity deserializes a behaviour: its serialized strings, arrays and Lists (public or [SerializeField],
+        /// of serializable elements) are empty, never null.</summary>
         public static void InitSerializedCollections(Component c)
         {
             if (!(c is MonoBehaviour))
@@ -206,6 +206,11 @@ namespace UnityEngine
                 {
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.IsNotSerialized || f.GetValue(c) != null)
                         continue;
+                    if (f.FieldType == typeof(string))
+                    {
+                        f.SetValue(c, string.Empty);
+                        continue;
+                    }
                     bool isList = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
                     Type element = f.FieldType.IsArray && f.FieldType.GetArrayRank() == 1 ? f.FieldType.GetElementType() : isList ? f.FieldType.GetGenericArguments()[0] : null;
                     if (element == null || !(element.IsValueType || element.IsSerializable || typeof(Object).IsAssignableFrom(element)))

@@ -26,5 +26,24 @@ namespace ArmaTactics.Tests
 
             Assert.Equal(second, CCharacterManager.GetActiveChar());
         }
+
+        [Fact]
+        public void TapOnTheActiveOperatorOpensHisPanelWhoseHideButtonPutsHimInCover()
+        {
+            CCharacter op = null;
+            LevelScene.Load(chars => op = LevelScene.AddCharacter(chars, "Operator1", ECharType.OPERATOR, new Vector3(0f, 0f, 0f)));
+
+            Input.SetMousePosition(CCameraManager.GetStrategyCamCamComp().WorldToScreenPoint(op.transform.position + Vector3.up));
+            Input.SetMouseButton(0, true);
+            EngineHost.Step();
+            Input.SetMouseButton(0, false);
+            LevelScene.RunUntil(() => CGUIActCharPanel.IsPanelVisible());
+            EngineHost.Step();
+
+            Assert.True(UICamera.Click(GameObject.Find("_GUICharInteractPanel/Camera/Anchor/ActCharPanel/Hide")));
+            Assert.Equal(ESpecialStates.EXTRA_COVER, op.GetStateManagerComponent().GetCurrentSpecialState());
+            Assert.Equal(1, op.GetCharDataComponent().GetCurrAP());
+            Assert.False(CGUIActCharPanel.IsPanelVisible());
+        }
     }
 }
