@@ -10,7 +10,7 @@
 //                "children": [ { "name": "Text", ... } ] }
 // "active" (false: saved inactive), "tag", "components", "fields" and "children" are optional; a field value is a string, number, bool or
 // an enum value's name, [x, y, z] for a Vector3, a list of values for an array or List, or { "ref": "Child/Path" } for an object of
-// the same prefab named by its path from the prefab root (that GameObject, or its component of the field's type), set on a
+// the same prefab named by its path from the prefab root ("" the root; that GameObject, or its component of the field's type), set on a
 // field or property of that name (public or not); { "res": "Sounds/Name" } names a resource by its path (Resources.Load of it).
 using System;
 using System.Collections;
@@ -178,7 +178,7 @@ namespace UnityEngine
             if (value.ValueKind == JsonValueKind.Object)
             {
                 string path = value.GetProperty("ref").GetString();
-                GameObject go = prefab.transform.Find(path)?.gameObject ?? throw new ArgumentException("prefab " + prefab.name + ": no object " + path);
+                GameObject go = path.Length == 0 ? prefab : prefab.transform.Find(path)?.gameObject ?? throw new ArgumentException("prefab " + prefab.name + ": no object " + path);
                 return type.IsInstanceOfType(go) ? go : go.GetComponent(type) ?? throw new ArgumentException("prefab " + prefab.name + ": " + path + " has no " + type.Name);
             }
             if (type.IsArray)
