@@ -11,7 +11,7 @@ namespace ArmaTactics.Tests
             CCharacter op = null, terrorist = null;
             LevelScene.Load(chars =>
             {
-                op = LevelScene.AddCharacter(chars, "Operator1", ECharType.OPERATOR, new Vector3(0f, 0f, 0f));
+                op = LevelScene.AddOperators(chars)[0];
                 terrorist = LevelScene.AddCharacter(chars, "Terrorist1", ECharType.TERRORIST, new Vector3(0f, 0f, 5f));
                 terrorist.GetComponent<CCharData>().m_MaxHP = 400; // tough enough not to fall to one shot
             });
@@ -36,9 +36,8 @@ namespace ArmaTactics.Tests
             CCharacter op = null, terrorist = null;
             LevelScene.Load(chars =>
             {
-                Resources.FindObjectsOfTypeAll<CLevelInit>()[0].enabled = true; // the level's own start, which fills the armory
                 new GameObject("Ground").AddComponent<BoxCollider>().size = new Vector3(40f, 0.1f, 40f);
-                op = LevelScene.AddCharacter(chars, "Operator1", ECharType.OPERATOR, new Vector3(0f, 0f, 0f));
+                op = LevelScene.AddOperators(chars)[0];
                 terrorist = LevelScene.AddCharacter(chars, "Terrorist1", ECharType.TERRORIST, new Vector3(0f, 0f, 6f));
                 terrorist.GetComponent<CCharData>().m_MaxHP = 400;
             });

@@ -4,16 +4,18 @@ using Xunit;
 namespace ArmaTactics.Tests
 {
     /// <summary>
-    /// The in-level HUD (the GUIHUD prefab): its operator buttons.
+    /// The in-level HUD (the GUIHUD prefab): its operator buttons, the end of turn and the enemy's turn.
     /// </summary>
     public class HudTests
     {
+        const string c_Middle = "_GUIHUD/GUICamera/Anchor/Panel HUD/Anchor Middle/";
+
         [Fact]
         public void HudPlacesItsOperatorButtonsInOperatorOrderOnASmallScreen()
         {
             GameRuntime.Begin();
             Screen.SetResolution(400, 240, true);   // dense screen: the HUD's large layout
-            GameObject hud = BuildHud(2, 0, 3, 1);
+            GameObject hud = CTools.CreateGOFromRes("Prefabs/GUI/GUIHUD", "_GUIHUD");   // as CGUIGame.CreateGUI loads it
 
             CGUIHUD.RefreshOperatorButtons();
             EngineHost.Step();
@@ -25,42 +27,30 @@ namespace ArmaTactics.Tests
             }
         }
 
-        // The HUD prefab: its GUI camera, loader background and the operator buttons (with the parts
-        // a button looks up), the buttons in the given operators' order.
-        static GameObject BuildHud(params int[] charIdxs)
+        [Fact]
+        public void EndTurnButtonRunsTheEnemyTurnUnderItsIndicatorAndHandsTheTurnBack()
         {
-            GameObject hud = new GameObject("_GUIHUD");
-            hud.SetActive(false);
-            Camera camera = Child(hud, "GUICamera").AddComponent<Camera>();
-            UISprite loaderBcg = Child(hud, "LoaderBcg").AddComponent<UISprite>();
-            foreach (int idx in charIdxs)
+            CCharacter[] operators = null;
+            LevelScene.Load(chars =>
             {
-                GameObject button = Child(hud, "OperatorButton" + idx);
-                Child(button, "APBox1");
-                Child(button, "APBox2");
-                Child(button, "WeaponIcon").AddComponent<UISprite>();
-                Child(button, "Name").AddComponent<UILabel>();
-                GameObject hpBar = Child(button, "HPBar");
-                hpBar.AddComponent<UISlider>();
-                Child(hpBar, "HPLabel").AddComponent<UILabel>();
-                GameObject weaponBar = Child(button, "WeaponBar");
-                weaponBar.AddComponent<UISlider>();
-                Child(weaponBar, "Label").AddComponent<UILabel>();
-                Child(button, "Bcg").AddComponent<UISprite>();
-                button.AddComponent<CGUIOperatorButton>().m_CharIdx = idx;
-            }
-            CGUIHUD script = hud.AddComponent<CGUIHUD>();
-            script.m_HUDCamera = camera;
-            script.m_LoaderBcg = loaderBcg;
-            hud.SetActive(true);
-            return hud;
-        }
+                operators = LevelScene.AddOperators(chars);
+                LevelScene.AddCharacter(chars, "Terrorist1", ECharType.TERRORIST, new Vector3(0f, 0f, 12f));
+            });
+            operators[0].GetCharDataComponent().AdjustCurrAP(-1);
+            int turn = CTurnManager.GetCurrentTurn();
 
-        static GameObject Child(GameObject parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
+            const string endTurn = "_GUIHUD/GUICamera/Anchor/Panel HUD/Anchor BR/EndTurn/ButtonEndTurn";
+            LevelScene.Click(endTurn);
+            LevelScene.RunUntil(() => CTurnManager.GetCurrState() == ETurnState.ENM_ACTION_UNDERWAY);
+            GameObject indicator = GameObject.Find(c_Middle + "EnmTurnIndicator");
+            Assert.NotNull(indicator);
+            LevelScene.RunUntil(() => GameObject.Find(endTurn) != null);    // the player's turn again
+
+            Assert.Equal(ETurnState.WAITING_FOR_PLR_ACTION, CTurnManager.GetCurrState());
+            Assert.Equal(turn + 1, CTurnManager.GetCurrentTurn());
+            Assert.Equal(2, operators[0].GetCharDataComponent().GetCurrAP());
+            Assert.False(indicator.activeSelf);
+            Assert.Equal(1.0f, indicator.transform.parent.Find("TurnProgressBar").GetComponent<UISlider>().value);
         }
     }
 }

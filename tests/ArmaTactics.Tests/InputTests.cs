@@ -11,8 +11,9 @@ namespace ArmaTactics.Tests
             CCharacter first = null, second = null;
             LevelScene.Load(chars =>
             {
-                first = LevelScene.AddCharacter(chars, "Operator1", ECharType.OPERATOR, new Vector3(0f, 0f, 0f));
-                second = LevelScene.AddCharacter(chars, "Operator2", ECharType.OPERATOR, new Vector3(3f, 0f, 2f));
+                CCharacter[] operators = LevelScene.AddOperators(chars);
+                first = operators[0];
+                second = operators[1];
             });
             Assert.Equal(first, CCharacterManager.GetActiveChar());
 
@@ -31,7 +32,7 @@ namespace ArmaTactics.Tests
         public void TapOnTheActiveOperatorOpensHisPanelWhoseHideButtonPutsHimInCover()
         {
             CCharacter op = null;
-            LevelScene.Load(chars => op = LevelScene.AddCharacter(chars, "Operator1", ECharType.OPERATOR, new Vector3(0f, 0f, 0f)));
+            LevelScene.Load(chars => op = LevelScene.AddOperators(chars)[0]);
 
             Input.SetMousePosition(CCameraManager.GetStrategyCamCamComp().WorldToScreenPoint(op.transform.position + Vector3.up));
             Input.SetMouseButton(0, true);

@@ -6,30 +6,50 @@ namespace ArmaTactics.Tests
     /// <summary>
     /// A small level scene as the game's level scenes hold it: the general manager with the level's managers, the
     /// control hints, and the characters under "_Characters" (made as CCharacterCreator does). The
-    /// rest (camera, HUD, music, weapons, effects) the game loads itself from the plain prefabs in Resources.
+    /// rest (camera, HUD, music, weapons, effects) the game loads itself from the plain prefabs in Resources, and its own
+    /// start plays the mission intro.
     /// </summary>
     public static class LevelScene
     {
         /// <summary>A playable level's name (Scene_CAMPAIGN_LEVEL), not one of the game's own levels.</summary>
         public const string c_Name = "Scene_9_1";
 
-        /// <summary>Loads the level and runs the loop until the first operator is the active one, in the player's turn.</summary>
-        public static void Load(Action<GameObject> addCharacters)
+        /// <summary>Loads the level and runs its start until the intro shows the mission text.</summary>
+        public static void Start(Action<GameObject> addCharacters)
         {
             GameRuntime.Begin();
             CLevelInit.ResetAllStaticVars();
             EngineHost.RegisterScene(c_Name, () => Build(addCharacters));
             EngineHost.LoadScene(c_Name);
             CGameSounds.EnableSounds(false); // the player's option: no sound is shipped
-            RunUntil(() => CLevelInit.storedDataRestored && Array.TrueForAll(UnityEngine.Object.FindObjectsOfType<CCharAI>(), ai => ai.GetSenses() != null));
+            RunUntil(CGUIHUD.IsMissionTextVisible);
+        }
 
-            // What the end of the mission intro does: the level runs, the player's turn.
-            CLevelInit.SetLevelReadyToRun(true);
+        /// <summary>Loads the level and plays its intro as the user does (continue on the mission text, exit on the
+        /// equip screen), then runs the loop until the first operator is the active one, in the player's turn.</summary>
+        public static void Load(Action<GameObject> addCharacters)
+        {
+            Start(addCharacters);
+            // The equip screen (GUIEquipMenu) is not shipped yet: what the mission text's continue and the equip screen's exit do.
+            CGUIHUD.ShowMissionText(false);
+            CCharInventory.EquipOperatorPrimaryWeapons();
+            CGUIIngameMenu.EnableBcg(false);
+            CGUIHUD.EnableHUDButtons(true);
             CLevelInit.SetTimePlayerGotControls(Time.time);
-            CTurnManager.EnableTurnMode(true);
-            RunUntil(() => CCharacterManager.GetActiveCharIdx() != -1);
+            Time.timeScale = 1;
+            RunUntil(() => !CGUIEquipScreen.IsEquipScreenActive() && CLevelInit.GetTimePlayerGotControls() > 0.0f
+                           && CCharacterManager.GetActiveCharIdx() != -1 && Array.TrueForAll(UnityEngine.Object.FindObjectsOfType<CCharAI>(), ai => ai.GetSenses() != null));
             EngineHost.Step(30); // the activation's camera move and walk range
+        }
 
+        /// <summary>Clicks the GUI object at the path as the user does (once it has been on screen for a frame), through
+        /// NGUI; fails if it cannot be reached.</summary>
+        public static void Click(string path)
+        {
+            EngineHost.Step();
+            if (!UICamera.Click(GameObject.Find(path)))
+                throw new InvalidOperationException(path + " cannot be clicked");
+            EngineHost.Step();
         }
 
         /// <summary>Runs the loop until the condition holds (at most a minute of game time).</summary>
@@ -44,9 +64,7 @@ namespace ArmaTactics.Tests
         private static void Build(Action<GameObject> addCharacters)
         {
             GameObject manager = Inactive("_GeneralManager");
-            // The level init's Start plays the mission intro (fades, datapad, mission text, armory) on GUI
-            // that is not shipped: Load does what the intro's end does instead.
-            manager.AddComponent<CLevelInit>().enabled = false;
+            manager.AddComponent<CLevelInit>();
             manager.AddComponent<CCharacterManager>();
             manager.AddComponent<CTurnManager>();
             manager.AddComponent<CComputerBrain>();
@@ -66,6 +84,15 @@ namespace ArmaTactics.Tests
             manager.SetActive(true);
             hints.SetActive(true);
             characters.SetActive(true);
+        }
+
+        /// <summary>The four operators of a level (IAN, MARCO, STAN, DEREK), a few metres apart from the origin on.</summary>
+        public static CCharacter[] AddOperators(GameObject characters)
+        {
+            CCharacter[] operators = new CCharacter[4];
+            for (int i = 0; i < operators.Length; i++)
+                operators[i] = AddCharacter(characters, "Operator" + (i + 1), ECharType.OPERATOR, new Vector3(3.0f * i, 0.0f, 2.0f * i));
+            return operators;
         }
 
         /// <summary>A character as CCharacterCreator.CreateFromWizard makes one in the editor: the shipped model (operator or

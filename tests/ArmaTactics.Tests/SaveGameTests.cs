@@ -11,7 +11,7 @@ namespace ArmaTactics.Tests
         [Fact]
         public void MortarFireActiveAtTheAutosaveIsActiveAgainWhenTheLevelIsResumed()
         {
-            LevelScene.Load(chars => LevelScene.AddCharacter(chars, "Operator1", ECharType.OPERATOR, Vector3.zero));
+            LevelScene.Load(chars => LevelScene.AddOperators(chars));
             CGameServicesAbstraction.RequestInstance();
             LevelScene.RunUntil(CGameServicesAbstraction.Ready);
             CMortarExplosion.EnableMortarFire(true);    // as a level's script starts the shelling
