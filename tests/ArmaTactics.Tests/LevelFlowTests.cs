@@ -11,7 +11,7 @@ namespace ArmaTactics.Tests
         /// Scene_Loader as the game's build holds it: the GUILoader object with CLoaderScene and the
         /// objects its inspector fields point at (fields set before Awake, as a scene load does).
         /// </summary>
-        static void BuildLoaderScene()
+        internal static void BuildLoaderScene()
         {
             GameObject camera = new GameObject("LoaderCamera");
             camera.AddComponent<Camera>().orthographic = true;

@@ -150,6 +150,12 @@ namespace ArmaTactics.Tests
             return character;
         }
 
+        /// <summary>Puts the level in the build, for the loader to load it (Scene_Loader, as CLevelInit.LoadScene does).</summary>
+        public static void Register(Action<GameObject> addCharacters)
+        {
+            EngineHost.RegisterScene(c_Name, () => Build(addCharacters));
+        }
+
         private static GameObject Inactive(string name)
         {
             GameObject go = new GameObject(name);

@@ -1,0 +1,72 @@
+using UnityEngine;
+using Xunit;
+
+namespace ArmaTactics.Tests
+{
+    /// <summary>
+    /// The generated missions: a mission type chosen in the main menu's generator, played on a level that holds its definitions.
+    /// </summary>
+    public class GeneratedMissionTests
+    {
+        [Fact]
+        public void GeneratedMoveThroughMissionLoadedByTheLoaderStartsWithItsObjective()
+        {
+            GameRuntime.Begin();
+            CLevelInit.ResetAllStaticVars();
+            EngineHost.RegisterScene("Scene_Loader", LevelFlowTests.BuildLoaderScene);
+            CCharWalkSpot start = null;
+            CTriggerZone exitZone = null;
+            LevelScene.Register(chars =>
+            {
+                LevelScene.AddOperators(chars);
+                // the level's generated mission: where the operators start and the enemy stands, the exit zone
+                GameObject mission = Path("_Gameplay/_GeneratedMissions/MissionDefs/TestMissionMoveThru1");
+                CGeneratedMissionDef def = mission.AddComponent<CGeneratedMissionDef>();
+                def.m_MissionType = EGeneratedMissionType.MOVE_THROUGH;
+                start = Spot(mission, new Vector3(20.0f, 0.0f, 0.0f));
+                def.m_OperatorStartPositions = new[] { start };
+                def.m_EnemyStartPositions = new[] { Spot(mission, new Vector3(20.0f, 0.0f, 30.0f)) };
+                GameObject exit = new GameObject("ExitZone");
+                exit.transform.parent = mission.transform;
+                exit.SetActive(false);
+                exit.AddComponent<BoxCollider>().isTrigger = true;
+                exitZone = def.m_ExitZone = exit.AddComponent<CTriggerZone>();
+            });
+
+            // what the main menu's mission generator does
+            CTransLevelData.RequestInstance();
+            CTransLevelData.SetGeneratedMissionType(EGeneratedMissionType.MOVE_THROUGH);
+            CTransLevelData.SetLevelToLoadIdx(9, 1);
+            CTransLevelData.EnableGeneratedMission();
+            CLoaderScene.LoadLevel("Scene_Loader");
+            LevelScene.RunUntil(() => exitZone && exitZone.gameObject.activeSelf);
+
+            CMissionObjective objective = exitZone.m_TiedToObjective[0];
+            Assert.Equal("_Gameplay", objective.transform.parent.name);
+            Assert.Contains("Reach the exit zone", CMissionObjective.GetFormatedObjectivesList(CMissionObjective.EMissionObjectiveType.PRIMARY, CMissionObjective.EMissionObjectiveState.NOTDEF));
+            Assert.Equal(start.transform.position, GameObject.Find("_Characters/Operator1").transform.position);
+            Assert.Equal(0, CCharacterManager.GetActiveCharIdx());
+            Assert.Equal("CharacterTerrorist", GameObject.Find("_Characters/GenMissionEnemy_1").tag);
+        }
+
+        static GameObject Path(string path)
+        {
+            Transform parent = null;
+            foreach (string name in path.Split('/'))
+            {
+                GameObject go = new GameObject(name);
+                go.transform.parent = parent;
+                parent = go.transform;
+            }
+            return parent.gameObject;
+        }
+
+        static CCharWalkSpot Spot(GameObject mission, Vector3 position)
+        {
+            GameObject spot = new GameObject("Spot");
+            spot.transform.parent = mission.transform;
+            spot.transform.position = position;
+            return spot.AddComponent<CCharWalkSpot>();
+        }
+    }
+}
