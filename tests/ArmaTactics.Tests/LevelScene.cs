@@ -30,13 +30,8 @@ namespace ArmaTactics.Tests
         public static void Load(Action<GameObject> addCharacters)
         {
             Start(addCharacters);
-            // The equip screen (GUIEquipMenu) is not shipped yet: what the mission text's continue and the equip screen's exit do.
-            CGUIHUD.ShowMissionText(false);
-            CCharInventory.EquipOperatorPrimaryWeapons();
-            CGUIIngameMenu.EnableBcg(false);
-            CGUIHUD.EnableHUDButtons(true);
-            CLevelInit.SetTimePlayerGotControls(Time.time);
-            Time.timeScale = 1;
+            Click("_GUIHUD/GUICamera/Anchor/Panel HUD/Anchor Middle/MissionTextPanel/ButtonContinue");
+            Click("_GUIEquip/2D Camera/Panel/Panel2/ButtonExit");
             RunUntil(() => !CGUIEquipScreen.IsEquipScreenActive() && CLevelInit.GetTimePlayerGotControls() > 0.0f
                            && CCharacterManager.GetActiveCharIdx() != -1 && Array.TrueForAll(UnityEngine.Object.FindObjectsOfType<CCharAI>(), ai => ai.GetSenses() != null));
             EngineHost.Step(30); // the activation's camera move and walk range
