@@ -4,7 +4,7 @@ using Xunit;
 namespace ArmaTactics.Tests
 {
     /// <summary>
-    /// The in-level HUD (the GUIHUD prefab): its operator buttons, the end of turn and the enemy's turn.
+    /// The in-level HUD (the GUIHUD prefab): its operator buttons, the end of turn and the enemy's turn, the debrief.
     /// </summary>
     public class HudTests
     {
@@ -51,6 +51,33 @@ namespace ArmaTactics.Tests
             Assert.Equal(2, operators[0].GetCharDataComponent().GetCurrAP());
             Assert.False(indicator.activeSelf);
             Assert.Equal(1.0f, indicator.transform.parent.Find("TurnProgressBar").GetComponent<UISlider>().value);
+        }
+
+        [Fact]
+        public void OperatorReachingTheExitZoneOpensTheDebriefWhoseStatsButtonShowsTheStats()
+        {
+            LevelScene.Load(chars =>
+            {
+                LevelScene.AddOperators(chars);
+                GameObject zone = new GameObject("ExitZone");  // a level's exit zone: a box trigger with its (hidden) renderer
+                zone.transform.position = new Vector3(0f, 0f, -6f);
+                zone.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
+                zone.AddComponent<MeshRenderer>();
+                CTriggerZone exit = zone.AddComponent<CTriggerZone>();
+                exit.m_InitedBy = ETriggerStarterType.OPERATOR;
+                exit.m_RunEventsOnInit = new[] { EGameEvent.REACHED_EXITZONE_SAFELY };
+            });
+            TCharAction move = new TCharAction();   // what a tap into the zone asks of the active operator
+            move.Action = ECharActions.MOVE;
+            move.Destination = new Vector3(0f, 0f, -6f);
+            move.APCost = 1;
+            CCharacterManager.GetActiveCharActionManagerComp().InitAction(move);
+            LevelScene.RunUntil(CGUIHUD.IsMissionEndTextVisible);
+
+            UILabel label = GameObject.Find(c_Middle + "MissionEndPanel/Label").GetComponent<UILabel>();
+            Assert.Contains(CText.GetText("STATS_MISSION_ACCOMPLISHED"), label.text);
+            LevelScene.Click(c_Middle + "MissionEndPanel/ButtonStats");
+            Assert.StartsWith("[000000]" + CText.GetText("DATAPAD_STATS"), label.text);
         }
     }
 }

@@ -76,6 +76,46 @@ namespace ArmaTactics.Tests
         }
 
         [Fact]
+        public void LevelStartShowsTheMissionTextThenTheEquipScreenWhichKeepsItOpenUntilTheOperatorHasAPrimaryWeapon()
+        {
+            CCharacter ian = null;
+            LevelScene.Start(chars =>
+            {
+                ian = LevelScene.AddOperators(chars)[0];
+                CIngameDialog dialog = new GameObject("[Dialog] Level start").AddComponent<CIngameDialog>();
+                dialog.m_RunAtLevelStart = true;
+                dialog.m_TextIDs = new[] { "DLG_LEVEL_START" };
+            });
+            const string hud = "_GUIHUD/GUICamera/Anchor/", equip = "_GUIEquip/2D Camera/Panel/";
+            Assert.Equal(CText.GetText("MISSION_BACKGROUND_9_1"), GameObject.Find(hud + "Panel HUD/Anchor Middle/MissionTextPanel/Label").GetComponent<UILabel>().text);
+            Assert.Equal(0.0f, Time.timeScale);
+
+            LevelScene.Click(hud + "Panel HUD/Anchor Middle/MissionTextPanel/ButtonContinue");
+            Assert.True(CGUIEquipScreen.IsEquipScreenActive());
+            CCharInventory inv = ian.GetInventoryComponent();
+            Assert.Equal("Weap M4A1", inv.GetSlotItemIntName(0, out int _));    // his kit, equipped by the screen
+            LevelScene.Click(equip + "Panel2/InvSlot1");                        // the weapon taken off
+            LevelScene.Click(equip + "Panel2/ButtonExit");
+            Assert.True(CGUIEquipScreen.IsEquipScreenActive());
+
+            foreach (string slot in new[] { "PoolSlot2", "PoolSlot2", "PoolSlot3", "PoolSlot3" }) // picked, then equipped
+            {
+                EngineHost.Step(10);
+                LevelScene.Click(equip + "Panel1/" + slot);
+            }
+            Assert.Equal("Weap M4A1", inv.GetSlotItemIntName(0, out int _));
+            Assert.Equal(2, inv.GetItemCount("Medkit"));
+            LevelScene.Click(equip + "Panel2/ButtonExit");
+
+            Assert.False(CGUIEquipScreen.IsEquipScreenActive());
+            Assert.Equal(1.0f, Time.timeScale);
+            Assert.Equal(ian, CCharacterManager.GetActiveChar());
+            LevelScene.RunUntil(CGUICharIngameTalk.IsActive);  // the level's opening line
+            EngineHost.Step(10);
+            Assert.Equal(CText.GetText("DLG_LEVEL_START"), GameObject.Find(hud + "CharIngameTalk/Text").GetComponent<UILabel>().text);
+        }
+
+        [Fact]
         public void ConditionsSavedAsCSaveGameWritesThemComeBackAsCLoadGameReadsThem()
         {
             CConditions.Clear();
