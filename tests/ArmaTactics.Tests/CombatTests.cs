@@ -57,5 +57,27 @@ namespace ArmaTactics.Tests
 
             Assert.Equal(0, op.GetInventoryComponent().GetItemCount("FragGrenade"));
         }
+
+        [Fact]
+        public void KnifeIconOverATerroristTheOperatorWalkedUpToKillsHimWhenClicked()
+        {
+            CCharacter terrorist = null;
+            LevelScene.Load(chars =>
+            {
+                LevelScene.AddOperators(chars);
+                terrorist = LevelScene.AddCharacter(chars, "Terrorist1", ECharType.TERRORIST, new Vector3(0f, 0f, 3f));
+            });
+            TCharAction move = new TCharAction();   // what a tap next to him asks of the active operator
+            move.Action = ECharActions.MOVE;
+            move.Destination = new Vector3(0f, 0f, 1.5f);
+            move.APCost = 1;
+            CCharacterManager.GetActiveCharActionManagerComp().InitAction(move);
+            const string icon = "_GUIFloatNames/GUIFNamesCamera/Anchor/InteractIcon_Terrorist1";
+            LevelScene.RunUntil(() => GameObject.Find(icon) != null);
+            Assert.Equal("Knife_W", GameObject.Find(icon + "/Icon").GetComponent<UISprite>().spriteName);
+
+            LevelScene.Click(icon);
+            LevelScene.RunUntil(() => terrorist.GetCurrState() == ECharStates.DEAD);
+        }
     }
 }

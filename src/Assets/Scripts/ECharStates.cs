@@ -6,7 +6,7 @@ public enum ECharStates
 {
     NOT_DEF,
     IDLE,
-    READY,
+    READY = IDLE,   // idle and ready to act (CCharToCharInteraction asks READY where CGUIInteractIcon asks IDLE)
     IDLE_PEEK,
     MOVING_TO_DEST,
     MOVING_TO_KILL,
