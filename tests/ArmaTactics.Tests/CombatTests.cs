@@ -57,5 +57,27 @@ namespace ArmaTactics.Tests
 
             Assert.Equal(0, op.GetInventoryComponent().GetItemCount("FragGrenade"));
         }
+
+        [Fact]
+        public void EngagedTerroristShootsBackInTheEnemyTurnAndHandsTheTurnBack()
+        {
+            CCharacter op = null, terrorist = null;
+            LevelScene.Load(chars =>
+            {
+                op = LevelScene.AddOperators(chars)[0];
+                terrorist = LevelScene.AddCharacter(chars, "Terrorist1", ECharType.TERRORIST, new Vector3(0f, 0f, 14f));
+                terrorist.GetComponent<CCharData>().m_MaxHP = 400;
+            });
+            UnityEngine.Random.InitState(7);
+            CCharacterManager.GetActiveCharActionManagerComp().CreateAndInitAction(ECharActions.SHOOT, ECharActions.NOTDEF, 1, terrorist);
+            LevelScene.RunUntil(() => !op.GetActionManagerComponent().ActionRuns());
+
+            LevelScene.Click("_GUIHUD/GUICamera/Anchor/Panel HUD/Anchor BR/EndTurn/ButtonEndTurn");
+            LevelScene.RunUntil(() => CTurnManager.GetCurrState() == ETurnState.ENM_ACTION_UNDERWAY);
+            LevelScene.RunUntil(() => CTurnManager.GetCurrState() == ETurnState.WAITING_FOR_PLR_ACTION);
+
+            Assert.Equal(1, CStats.GetIntStatVal(EStats.TERRORISTS_TIMES_FIRED));
+            Assert.Equal(2, op.GetCharDataComponent().GetCurrAP());
+        }
     }
 }

@@ -46,5 +46,23 @@ namespace ArmaTactics.Tests
             Assert.Equal(1, op.GetCharDataComponent().GetCurrAP());
             Assert.False(CGUIActCharPanel.IsPanelVisible());
         }
+
+        [Fact]
+        public void GamepadPluggedInIsFoundAndItsRightBumperSelectsTheNextOperator()
+        {
+            CCharacter[] operators = null;
+            LevelScene.Load(chars => operators = LevelScene.AddOperators(chars));
+            var gamepad = new InControl.InputDevice("Xbox 360 Controller");
+            InControl.InputManager.AttachDevice(gamepad);
+            EngineHost.Step(2);
+            Assert.True(CGamepadControls.s_GamePadFound);
+
+            gamepad.RightBumper.SetValue(1f);
+            EngineHost.Step();
+            gamepad.RightBumper.SetValue(0f);
+            LevelScene.RunUntil(() => CCharacterManager.GetActiveChar() != operators[0]);
+
+            Assert.Equal(operators[1], CCharacterManager.GetActiveChar());
+        }
     }
 }
