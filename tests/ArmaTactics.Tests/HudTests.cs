@@ -4,7 +4,7 @@ using Xunit;
 namespace ArmaTactics.Tests
 {
     /// <summary>
-    /// The in-level HUD (the GUIHUD prefab): its operator buttons, the end of turn and the enemy's turn, the debrief.
+    /// The in-level HUD (the GUIHUD prefab): its operator buttons, the pause menu, the end of turn and the enemy's turn, the debrief.
     /// </summary>
     public class HudTests
     {
@@ -25,6 +25,23 @@ namespace ArmaTactics.Tests
             {
                 Assert.Equal(slotX[button.GetCharIdx()], button.transform.localPosition.x);
             }
+        }
+
+        [Fact]
+        public void MenuButtonPausesTheGameUnderThePauseMenuWhoseContinueButtonResumesIt()
+        {
+            LevelScene.Load(chars => LevelScene.AddOperators(chars));
+            const string anchor = "_GUIHUD/GUICamera/Anchor/";
+
+            LevelScene.Click(anchor + "ButtonMenu");
+            Assert.True(CGUIIngameMenu.IsInGameMenuActive());
+            Assert.Equal(0.0f, Time.timeScale);
+            Assert.Null(GameObject.Find(anchor + "ButtonMenu"));
+
+            LevelScene.Click(anchor + "Panel InGame Menu/ButtonContinue");
+            Assert.False(CGUIIngameMenu.IsInGameMenuActive());
+            Assert.Equal(1.0f, Time.timeScale);
+            Assert.NotNull(GameObject.Find(anchor + "ButtonMenu"));
         }
 
         [Fact]
