@@ -53,7 +53,7 @@ namespace ArmaTactics.Tests
                 operators = LevelScene.AddOperators(chars);
                 LevelScene.AddCharacter(chars, "Terrorist1", ECharType.TERRORIST, new Vector3(0f, 0f, 12f));
             });
-            operators[0].GetCharDataComponent().AdjustCurrAP(-1);
+            operators[0].GetCharDataComponent().AdjustCurrAP(-1);  // a point spent this turn
             int turn = CTurnManager.GetCurrentTurn();
 
             const string endTurn = "_GUIHUD/GUICamera/Anchor/Panel HUD/Anchor BR/EndTurn/ButtonEndTurn";
