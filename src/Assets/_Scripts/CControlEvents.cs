@@ -596,6 +596,7 @@ public class CControlEvents : MonoBehaviour
 
       case "OptionsToggleFOW":
         FOWSystem.ToggleEnabledByOptions();
+        Registry.StoreBool("DefaultPlayer_Prefs_FOWEnabled", FOWSystem.GetEnabledByOptions());
         CGUIOptions.RefreshLabels();
         break;
 

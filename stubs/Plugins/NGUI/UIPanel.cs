@@ -23,8 +23,12 @@ public class UISlider : MonoBehaviour
 
 public class UIToggle : MonoBehaviour
 {
-    /// <summary>The toggle whose value changed last (NGUI sets it while it notifies).</summary>
+    /// <summary>The toggle that is notifying of its change (NGUI sets it while it notifies).</summary>
     public static UIToggle current;
+
+    /// <summary>NGUI's receiver of the change: the message functionName is sent to eventReceiver.</summary>
+    public GameObject eventReceiver;
+    public string functionName = "OnActivate";
 
     bool m_Value;
 
@@ -36,7 +40,12 @@ public class UIToggle : MonoBehaviour
             if (m_Value != value)
             {
                 m_Value = value;
-                current = this;
+                if (current == null && eventReceiver != null && !string.IsNullOrEmpty(functionName))
+                {
+                    current = this;
+                    eventReceiver.SendMessage(functionName, m_Value, SendMessageOptions.DontRequireReceiver);
+                    current = null;
+                }
             }
         }
     }
