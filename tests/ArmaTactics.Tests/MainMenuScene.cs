@@ -49,6 +49,7 @@ namespace ArmaTactics.Tests
             foreach (string button in new[] { "ButtonPlay", "ButtonContinue", "ButtonOptions", "ButtonGooglePlay", "ButtonExit", "ButtonBuy" })
                 Add(c_Anchor + "PanelMainMenu/" + button, typeof(UIButtonKeys));
             Send(c_Anchor + "PanelMainMenu/ButtonOptions", root, "OpenOptionsMenuDelayed");
+            Send(c_Anchor + "PanelMainMenu/ButtonOptions", root, "RefreshOptions");
             menu.m_ContinueGameButton = Add(c_Anchor + "PanelMainMenu/ButtonContinue");
             menu.m_ExitButton = Add(c_Anchor + "PanelMainMenu/ButtonExit");
             menu.m_DemoMMBuyButton = Add(c_Anchor + "PanelMainMenu/ButtonBuy");
@@ -119,7 +120,7 @@ namespace ArmaTactics.Tests
         /// <summary>A button that sends the message to the target when clicked, as NGUI's UIButtonMessage does.</summary>
         private static void Send(string path, GameObject target, string functionName)
         {
-            UIButtonMessage message = Add(path, typeof(UIButtonMessage)).GetComponent<UIButtonMessage>();
+            UIButtonMessage message = Add(path).AddComponent<UIButtonMessage>();
             message.target = target;
             message.functionName = functionName;
         }
