@@ -11,7 +11,8 @@ namespace ArmaTactics.Tests
             string data = GameRuntime.Begin();
             MainMenuScene.Register();
             GameRuntime.Boot(1);
-            LevelScene.RunUntil(() => CGUIMainMenu.Ready);
+            LevelScene.RunUntil(() => CLevelInit.storedDataRestored);
+            EngineHost.Step(45); // the menu is ready a second after its start, once the stored data are restored
             UICamera.Click(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelMainMenu/ButtonOptions"));
             LevelScene.RunUntil(() => CGUIOptions.GetOptionsPanel().activeInHierarchy);
             EngineHost.Step();
