@@ -8,11 +8,12 @@
 //                "components": [ { "type": "GameShouter" },
 //                                { "type": "UnityEngine.UI.Text", "fields": { "text": "" } } ],
 //                "children": [ { "name": "Text", ... } ] }
-// "active" (false: saved inactive), "components", "fields" and "children" are optional; a field value is a string, number, bool or
-// an enum value's name, [x, y, z] for a Vector3, a list of values for an array, or { "ref": "Child/Path" } for an object of
-// the same prefab named by its path from the prefab root (that GameObject, or its component of the field's type), set on a
+// "active" (false: saved inactive), "tag", "components", "fields" and "children" are optional; a field value is a string, number, bool or
+// an enum value's name, [x, y, z] for a Vector3, a list of values for an array or List, or { "ref": "Child/Path" } for an object of
+// the same prefab named by its path from the prefab root ("" the root; that GameObject, or its component of the field's type), set on a
 // field or property of that name (public or not); { "res": "Sounds/Name" } names a resource by its path (Resources.Load of it).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -110,6 +111,8 @@ namespace UnityEngine
             }
             if (desc.TryGetProperty("active", out JsonElement active))
                 go.m_ActiveSelf = active.GetBoolean();
+            if (desc.TryGetProperty("tag", out JsonElement tag))
+                go.tag = tag.GetString();
             if (desc.TryGetProperty("components", out JsonElement components))
             {
                 foreach (JsonElement cdesc in components.EnumerateArray())
@@ -175,7 +178,7 @@ namespace UnityEngine
             if (value.ValueKind == JsonValueKind.Object)
             {
                 string path = value.GetProperty("ref").GetString();
-                GameObject go = prefab.transform.Find(path)?.gameObject ?? throw new ArgumentException("prefab " + prefab.name + ": no object " + path);
+                GameObject go = path.Length == 0 ? prefab : prefab.transform.Find(path)?.gameObject ?? throw new ArgumentException("prefab " + prefab.name + ": no object " + path);
                 return type.IsInstanceOfType(go) ? go : go.GetComponent(type) ?? throw new ArgumentException("prefab " + prefab.name + ": " + path + " has no " + type.Name);
             }
             if (type.IsArray)
@@ -184,6 +187,13 @@ namespace UnityEngine
                 for (int i = 0; i < array.Length; i++)
                     array.SetValue(Convert(value[i], type.GetElementType(), prefab), i);
                 return array;
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                IList list = (IList)Activator.CreateInstance(type);
+                foreach (JsonElement item in value.EnumerateArray())
+                    list.Add(Convert(item, type.GetGenericArguments()[0], prefab));
+                return list;
             }
             if (type.IsEnum)
                 return Enum.Parse(type, value.GetString());

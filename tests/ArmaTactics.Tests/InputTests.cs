@@ -11,8 +11,9 @@ namespace ArmaTactics.Tests
             CCharacter first = null, second = null;
             LevelScene.Load(chars =>
             {
-                first = LevelScene.AddCharacter(chars, "Operator1", ECharType.OPERATOR, new Vector3(0f, 0f, 0f));
-                second = LevelScene.AddCharacter(chars, "Operator2", ECharType.OPERATOR, new Vector3(3f, 0f, 2f));
+                CCharacter[] operators = LevelScene.AddOperators(chars);
+                first = operators[0];
+                second = operators[1];
             });
             Assert.Equal(first, CCharacterManager.GetActiveChar());
 
@@ -25,6 +26,43 @@ namespace ArmaTactics.Tests
             LevelScene.RunUntil(() => CCharacterManager.GetActiveChar() != first);
 
             Assert.Equal(second, CCharacterManager.GetActiveChar());
+        }
+
+        [Fact]
+        public void TapOnTheActiveOperatorOpensHisPanelWhoseHideButtonPutsHimInCover()
+        {
+            CCharacter op = null;
+            LevelScene.Load(chars => op = LevelScene.AddOperators(chars)[0]);
+
+            Input.SetMousePosition(CCameraManager.GetStrategyCamCamComp().WorldToScreenPoint(op.transform.position + Vector3.up));
+            Input.SetMouseButton(0, true);
+            EngineHost.Step();
+            Input.SetMouseButton(0, false);
+            LevelScene.RunUntil(() => CGUIActCharPanel.IsPanelVisible());
+            EngineHost.Step();
+
+            Assert.True(UICamera.Click(GameObject.Find("_GUICharInteractPanel/Camera/Anchor/ActCharPanel/Hide")));
+            Assert.Equal(ESpecialStates.EXTRA_COVER, op.GetStateManagerComponent().GetCurrentSpecialState());
+            Assert.Equal(1, op.GetCharDataComponent().GetCurrAP());
+            Assert.False(CGUIActCharPanel.IsPanelVisible());
+        }
+
+        [Fact]
+        public void GamepadPluggedInIsFoundAndItsRightBumperSelectsTheNextOperator()
+        {
+            CCharacter[] operators = null;
+            LevelScene.Load(chars => operators = LevelScene.AddOperators(chars));
+            var gamepad = new InControl.InputDevice("Xbox 360 Controller");
+            InControl.InputManager.AttachDevice(gamepad);
+            EngineHost.Step(2);
+            Assert.True(CGamepadControls.s_GamePadFound);
+
+            gamepad.RightBumper.SetValue(1f);
+            EngineHost.Step();
+            gamepad.RightBumper.SetValue(0f);
+            LevelScene.RunUntil(() => CCharacterManager.GetActiveChar() != operators[0]);
+
+            Assert.Equal(operators[1], CCharacterManager.GetActiveChar());
         }
     }
 }

@@ -27,12 +27,6 @@ namespace ArmaTactics.Tests
             GameObject root = Add("UI Root (2D)");
             root.SetActive(false);
             new GameObject("_GeneralManager").AddComponent<CLevelInit>();
-            GameObject music = Add("_Music");
-            music.SetActive(false);
-            GameObject track = Add("_Music/Track", typeof(AudioSource));
-            CMusic jukebox = music.AddComponent<CMusic>();
-            jukebox.m_AmbientTracks = jukebox.m_ActionTracks = new List<GameObject> { track };
-            jukebox.m_MissionFailedTrack = jukebox.m_MissionSuccessTrack = track;
             Add("Camera Main", typeof(Animation));
             Add("Soldier_Anim/Heads", typeof(MeshRenderer)).transform.parent.gameObject.AddComponent<Animation>();
             foreach (string sound in new[] { "AmbientSounds", "RadioMusic", "RadioTalk" })
@@ -93,7 +87,6 @@ namespace ArmaTactics.Tests
             optionsPanel.m_OptionsCreditsButton = Add(c_Anchor + "PanelOptions/ButtonCredits");
 
             root.SetActive(true);
-            music.SetActive(true);
         }
 
         /// <summary>The object at the path (made with its parents if missing), with the components added.</summary>
