@@ -81,24 +81,26 @@ namespace ArmaTactics.Tests
         }
 
         [Fact]
-        public void EngagedTerroristShootsBackInTheEnemyTurnAndHandsTheTurnBack()
+        public void EngagedTerroristShootsAndMovesInTheEnemyTurnAndHandsTheTurnBack()
         {
             CCharacter op = null, terrorist = null;
             LevelScene.Load(chars =>
             {
                 op = LevelScene.AddOperators(chars)[0];
-                terrorist = LevelScene.AddCharacter(chars, "Terrorist1", ECharType.TERRORIST, new Vector3(0f, 0f, 14f));
+                terrorist = LevelScene.AddCharacter(chars, "Terrorist1", ECharType.TERRORIST, new Vector3(0f, 0f, 24f));
                 terrorist.GetComponent<CCharData>().m_MaxHP = 400;
             });
             UnityEngine.Random.InitState(7);
             CCharacterManager.GetActiveCharActionManagerComp().CreateAndInitAction(ECharActions.SHOOT, ECharActions.NOTDEF, 1, terrorist);
             LevelScene.RunUntil(() => !op.GetActionManagerComponent().ActionRuns());
+            Vector3 start = terrorist.transform.position;
 
             LevelScene.Click("_GUIHUD/GUICamera/Anchor/Panel HUD/Anchor BR/EndTurn/ButtonEndTurn");
             LevelScene.RunUntil(() => CTurnManager.GetCurrState() == ETurnState.ENM_ACTION_UNDERWAY);
             LevelScene.RunUntil(() => CTurnManager.GetCurrState() == ETurnState.WAITING_FOR_PLR_ACTION);
 
-            Assert.Equal(1, CStats.GetIntStatVal(EStats.TERRORISTS_TIMES_FIRED));
+            Assert.Equal(1, CStats.GetIntStatVal(EStats.TERRORISTS_TIMES_FIRED));   // a shot, then a move closer
+            Assert.True(Vector3.Distance(terrorist.transform.position, op.transform.position) < Vector3.Distance(start, op.transform.position));
             Assert.Equal(2, op.GetCharDataComponent().GetCurrAP());
         }
     }
