@@ -1,8 +1,8 @@
 // Stand-in for part of Unity: Resources and TextAsset. Loads the game's files copied next to the
 // assemblies, from any folder named Resources there: .xml/.txt/.bytes/.json as TextAsset, NAME.prefab (a JSON
 // description, below) as an inactive template GameObject, NAME.mat (a blank placeholder file: art is not shipped)
-// as a plain Material of that name, NAME.wav (blank placeholder) as a silent AudioClip and NAME.png (blank placeholder)
-// as a blank Texture2D of that name. Anything else is absent: null.
+// as a plain Material of that name, NAME.wav (a blank placeholder too) as a silent AudioClip of that name. Anything else
+// is absent: null.
 //
 // Prefab form: { "name": "_GameShouter",
 //                "components": [ { "type": "GameShouter" },
@@ -92,8 +92,6 @@ namespace UnityEngine
                     return new Material(Shader.Find("Standard")) { name = Path.GetFileName(path) };
                 if (File.Exists(file + ".wav"))
                     return new AudioClip { name = Path.GetFileName(path) };
-                if (File.Exists(file + ".png"))
-                    return new Texture2D { name = Path.GetFileName(path) };
                 foreach (string ext in s_TextExtensions)
                     if (File.Exists(file + ext))
                         return new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file + ext));

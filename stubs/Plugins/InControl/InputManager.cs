@@ -1,6 +1,7 @@
 // Stand-in for InControl: InputManager, InputDevice, InputControl and InputControlType.
 // No controller is connected unless a test attaches one (InputManager.AttachDevice, which plugs it into Unity's
-// Input.GetJoystickNames); with none, ActiveDevice is InputDevice.Null, which has no controls and reads zero. A test moves a control with InputControl.SetValue.
+// Input.GetJoystickNames); with none, ActiveDevice is InputDevice.Null, which has no controls and reads zero.
+// A test moves a control with InputControl.SetValue.
 using System.Collections.Generic;
 using UnityEngine;
 
