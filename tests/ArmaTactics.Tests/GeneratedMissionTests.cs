@@ -49,6 +49,41 @@ namespace ArmaTactics.Tests
             Assert.Equal("CharacterTerrorist", GameObject.Find("_Characters/GenMissionEnemy_1").tag);
         }
 
+        [Fact]
+        public void GeneratedRandomMissionLoadedByTheLoaderStartsAsOneOfTheFourTypesWithItsObjective()
+        {
+            GameRuntime.Begin();
+            CLevelInit.ResetAllStaticVars();
+            EngineHost.RegisterScene("Scene_Loader", LevelFlowTests.BuildLoaderScene);
+            LevelScene.Register(chars =>
+            {
+                LevelScene.AddOperators(chars);
+                // the level's generated missions, one of each type
+                GameObject defs = Path("_Gameplay/_GeneratedMissions/MissionDefs");
+                for (EGeneratedMissionType type = EGeneratedMissionType.ESCAPE_AND_EVASION; type < EGeneratedMissionType.MAX; type++)
+                {
+                    GameObject mission = new GameObject(type.ToString());
+                    mission.transform.parent = defs.transform;
+                    CGeneratedMissionDef def = mission.AddComponent<CGeneratedMissionDef>();
+                    def.m_MissionType = type;
+                    def.m_OperatorStartPositions = new[] { Spot(mission, new Vector3(20.0f, 0.0f, 0.0f)) };
+                    def.m_EnemyStartPositions = new[] { Spot(mission, new Vector3(20.0f, 0.0f, 30.0f)) };
+                }
+            });
+
+            // what the main menu's mission generator does with its first choice, a mission of a random type
+            CTransLevelData.RequestInstance();
+            CTransLevelData.SetGeneratedMissionType(EGeneratedMissionType.RANDOM);
+            CTransLevelData.SetLevelToLoadIdx(9, 1);
+            CTransLevelData.EnableGeneratedMission();
+            CLoaderScene.LoadLevel("Scene_Loader");
+            LevelScene.RunUntil(() => GameObject.Find("_Gameplay/[P Objective] Gen Mission Objective"));
+
+            Assert.NotEqual(EGeneratedMissionType.RANDOM, CLevelInit.GetGeneratedMissionType());
+            Assert.NotEmpty(CMissionObjective.GetFormatedObjectivesList(CMissionObjective.EMissionObjectiveType.PRIMARY, CMissionObjective.EMissionObjectiveState.NOTDEF));
+            Assert.EndsWith(".", CGUIDatapad.GetGeneratedMissionObjText());
+        }
+
         static GameObject Path(string path)
         {
             Transform parent = null;

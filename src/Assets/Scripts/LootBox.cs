@@ -48,8 +48,9 @@ public class CLootBox : MonoBehaviour
             logic.OnBoxLooted(looter, this);
         }
 
-        CCredits.Add(CCredits.GetLootBoxCreditsVal());
-        return CCredits.GetLootBoxCreditsVal();    // Looted lootbox creditsvalue    
+        int credits = CCredits.GetLootBoxCreditsVal();
+        CCredits.Add(credits);
+        return credits;    // Looted lootbox creditsvalue    
 
     }
 

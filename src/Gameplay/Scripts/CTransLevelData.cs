@@ -112,6 +112,8 @@ public class CTransLevelData : MonoBehaviour
 
 	public static void SetGeneratedMissionType(EGeneratedMissionType type)
 	{
+		if (type == EGeneratedMissionType.RANDOM)
+			type = (EGeneratedMissionType)Random.Range((int)EGeneratedMissionType.ESCAPE_AND_EVASION, (int)EGeneratedMissionType.MAX);
 		RequestInstance().m_GeneratedMissionType = type;
 	}
 

@@ -793,6 +793,7 @@ public class CGamepadControls : MonoBehaviour
 
 			if (padVertical != 0)
 			{
+				CGUIHUD.CacheFloatingObjects();
 				CCameraManager.ZoomStrategyCamera(Mathf.Sign(padVertical) * -1f * 10f * Time.deltaTime, true);
 			}
 		}

@@ -273,10 +273,12 @@ public class CInput : MonoBehaviour
 		
 		if(Input.GetKey (KeyCode.UpArrow))
 		{
+			CGUIHUD.CacheFloatingObjects();
 			CCameraManager.ZoomStrategyCamera (Time.deltaTime * -10f, true);
 		}
 		else if(Input.GetKey (KeyCode.DownArrow))
 		{
+			CGUIHUD.CacheFloatingObjects();
 			CCameraManager.ZoomStrategyCamera (Time.deltaTime * 10f, true);
 		}
     }
