@@ -34,7 +34,8 @@ namespace UnityEngine
 
         public static bool isEditor { get { return false; } }
 
-        public static bool isPlaying { get { return true; } }
+        /// <summary>False in the editor's edit mode (EngineHost.EditMode).</summary>
+        public static bool isPlaying { get { return !EngineHost.EditMode; } }
 
         public static bool isMobilePlatform { get { return false; } }
 
@@ -110,6 +111,8 @@ namespace UnityEngine
         public int width { get; set; }
         public int height { get; set; }
         public int refreshRate { get; set; }
+
+        public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
     }
 
     /// <summary>The screen: 1280x720 unless the host (or the game) calls SetResolution.</summary>
@@ -135,7 +138,21 @@ namespace UnityEngine
             get { return new Resolution { width = s_Width, height = s_Height, refreshRate = 60 }; }
         }
 
-        public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
+        /// <summary>A desktop monitor's common modes, ascending (the default 1280x720 among them).</summary>
+        public static Resolution[] resolutions
+        {
+            get
+            {
+                return new[]
+                {
+                    new Resolution { width = 1024, height = 768, refreshRate = 60 },
+                    new Resolution { width = 1280, height = 720, refreshRate = 60 },
+                    new Resolution { width = 1366, height = 768, refreshRate = 60 },
+                    new Resolution { width = 1600, height = 900, refreshRate = 60 },
+                    new Resolution { width = 1920, height = 1080, refreshRate = 60 }
+                };
+            }
+        }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {

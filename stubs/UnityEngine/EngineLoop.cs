@@ -381,6 +381,10 @@ namespace UnityEngine
 
         public static bool QuitRequested { get { return EngineLoop.s_QuitRequested; } }
 
+        /// <summary>The editor's edit mode, set before running an editor tool: Application.isPlaying is false and
+        /// AddComponent wakes (Awake, OnEnable) only [ExecuteInEditMode] components.</summary>
+        public static bool EditMode { get; set; }
+
         private static string s_DataPath;
 
         /// <summary>Application.persistentDataPath (default: ./data), created when first asked for.</summary>
@@ -396,9 +400,10 @@ namespace UnityEngine
         }
 
         /// <summary>Destroys every object; clears scenes, time, input, screen, cursor, GUI presses, the social platform,
-        /// loaded resources and PlayerPrefs in memory (DataPath stays).</summary>
+        /// loaded resources, PlayerPrefs in memory and edit mode (DataPath stays).</summary>
         public static void Reset()
         {
+            EditMode = false;
             EngineLoop.Reset();
             Time.Reset();
             Input.Reset();

@@ -121,7 +121,7 @@ namespace UnityEngine
             c.m_GameObject = this;
             m_Components.Add(c);
             EngineClone.InitSerializedCollections(c);
-            if (c is MonoBehaviour mb && activeInHierarchy)
+            if (c is MonoBehaviour mb && activeInHierarchy && (!EngineHost.EditMode || componentType.IsDefined(typeof(ExecuteInEditMode), false)))
                 mb.EngineActivate();
             return c;
         }

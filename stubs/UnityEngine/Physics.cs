@@ -81,7 +81,8 @@ namespace UnityEngine
             return (layerMask & (1 << c.gameObject.layer)) != 0;
         }
 
-        /// <summary>A ray (radius 0) or a sphere swept along direction: hits on each collider box grown by the radius, nearest first.</summary>
+        /// <summary>A ray (radius 0) or a sphere swept along direction: hits on each collider box grown by the radius, nearest first
+        /// (a ray skips the boxes it starts inside; a sphere reports them at distance 0, as Unity does).</summary>
         private static RaycastHit[] Cast(Vector3 origin, Vector3 direction, float radius, float maxDistance, int layerMask)
         {
             List<RaycastHit> hits = new List<RaycastHit>();
@@ -97,6 +98,10 @@ namespace UnityEngine
                     continue;
                 }
                 Bounds b = c.bounds;
+                if (radius == 0f && b.Contains(origin))
+                {
+                    continue;   // a ray does not hit a collider it starts inside, as in Unity
+                }
                 b.Expand(radius * 2f);
                 float distance;
                 if (!b.IntersectRay(ray, out distance) || distance > maxDistance)

@@ -59,6 +59,29 @@ namespace ArmaTactics.Tests
         }
 
         [Fact]
+        public void ThrownFlashbangDisorientsATerroristInItsRadius()
+        {
+            CCharacter op = null, terrorist = null;
+            LevelScene.Load(chars =>
+            {
+                GameObject ground = new GameObject("Ground");
+                ground.AddComponent<BoxCollider>().size = new Vector3(40f, 0.1f, 40f);
+                ground.AddComponent<CPhysicalLayers>().m_CoverGenerator = true; // the level's floor, as its geometry has it
+                op = LevelScene.AddOperators(chars)[0];
+                terrorist = LevelScene.AddCharacter(chars, "Terrorist1", ECharType.TERRORIST, new Vector3(0f, 0f, 6f));
+            });
+            op.GetInventoryComponent().StoreItem("FlashBang", 1);
+            TCharAction act = new TCharAction(); // as the grenade button's "ThrowGrenade" with the flashbang picked
+            act.Action = ECharActions.THROW_GRENADE;
+            act.Destination = terrorist.transform.position + Vector3.left;
+            act.Parameter = (int)EGrenades.FLASH_BANG;
+            act.ItemToRemoveFromInv = "FlashBang";
+            act.APCost = op.GetCharDataComponent().GetCurrentActionAPCost(true);
+            CCharacterManager.GetActiveCharActionManagerComp().InitAction(act);
+            LevelScene.RunUntil(terrorist.GetStateManagerComponent().IsShaken);
+        }
+
+        [Fact]
         public void KnifeIconOverATerroristTheOperatorWalkedUpToKillsHimWhenClicked()
         {
             CCharacter terrorist = null;
