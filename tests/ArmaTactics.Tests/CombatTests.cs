@@ -31,6 +31,29 @@ namespace ArmaTactics.Tests
         }
 
         [Fact]
+        public void TapOnATerroristShowsTheFireButtonsHitChanceFromTheCombatMathAndItsAPMark()
+        {
+            CCharacter op = null, terrorist = null;
+            LevelScene.Load(chars =>
+            {
+                op = LevelScene.AddOperators(chars)[0];
+                terrorist = LevelScene.AddCharacter(chars, "Terrorist1", ECharType.TERRORIST, new Vector3(0f, 0f, 12f));
+            });
+            Input.SetMousePosition(CCameraManager.GetStrategyCamCamComp().WorldToScreenPoint(terrorist.transform.position + Vector3.up));
+            Input.SetMouseButton(0, true);
+            EngineHost.Step();
+            Input.SetMouseButton(0, false);
+            LevelScene.RunUntil(CGUIEnemyPanel.IsPanelVisible);
+
+            const string fire = "_GUICharInteractPanel/Camera/Anchor/EnemyPanel/FireButton/";
+            UILabel info = GameObject.Find(fire + "InfoText").GetComponent<UILabel>();
+            Assert.True(info.enabled);
+            Assert.Equal(Mathf.RoundToInt(CCombatMath.GetAbilityProb(EAbilities.BASIC_SHOT, op, terrorist) * 100) + "%", info.text);
+            Assert.True(GameObject.Find(fire + "APCost1").GetComponent<UISprite>().enabled);
+            Assert.False(GameObject.Find(fire + "APCost2").GetComponent<UISprite>().enabled);
+        }
+
+        [Fact]
         public void LevelStartFillsTheArmoryAndAThrownGrenadeHurtsATerroristInItsRadius()
         {
             CCharacter op = null, terrorist = null;
