@@ -45,6 +45,8 @@ public class CGUIEndTurn : MonoBehaviour
 
         s_Instance.m_ButtonShown = show;
         s_Instance.m_EndTurnButton.SetActive(show);
+        if (show)
+            CText.RefreshLabelTexts();  // its caption: the button was hidden at the HUD's last refresh
 
         if (!show)
             ToggleEndTurnButtBlinking(false);
