@@ -67,15 +67,7 @@ namespace ArmaTactics.Tests
             Assert.Equal(CArmory.ItemNames.Length, CArmory.GetArmoryItemCount(EInvItemType.NOTDEF));
             CCharData target = terrorist.GetCharDataComponent();
 
-            op.GetInventoryComponent().StoreItem("FragGrenade", 1); // as the equip screen equips it
-            // What the grenade button's "ThrowGrenade" asks of the operator once the spot is picked
-            TCharAction act = new TCharAction();
-            act.Action = ECharActions.THROW_GRENADE;
-            act.Destination = terrorist.transform.position + Vector3.left;
-            act.Parameter = (int)EGrenades.FRAGMENTATION;
-            act.ItemToRemoveFromInv = "FragGrenade";
-            act.APCost = op.GetCharDataComponent().GetCurrentActionAPCost(true);
-            CCharacterManager.GetActiveCharActionManagerComp().InitAction(act);
+            Throw(op, "FragGrenade", EGrenades.FRAGMENTATION, terrorist.transform.position + Vector3.left);
             LevelScene.RunUntil(() => target.GetHP() < target.GetMaxHP());
 
             Assert.Equal(0, op.GetInventoryComponent().GetItemCount("FragGrenade"));
@@ -93,15 +85,22 @@ namespace ArmaTactics.Tests
                 op = LevelScene.AddOperators(chars)[0];
                 terrorist = LevelScene.AddCharacter(chars, "Terrorist1", ECharType.TERRORIST, new Vector3(0f, 0f, 6f));
             });
-            op.GetInventoryComponent().StoreItem("FlashBang", 1);
-            TCharAction act = new TCharAction(); // as the grenade button's "ThrowGrenade" with the flashbang picked
+            Throw(op, "FlashBang", EGrenades.FLASH_BANG, terrorist.transform.position + Vector3.left);
+            LevelScene.RunUntil(terrorist.GetStateManagerComponent().IsShaken);
+        }
+
+        /// <summary>The operator, given the grenade as the equip screen equips it, throws it at the spot: what the
+        /// grenade button's "ThrowGrenade" asks of him once the spot is picked.</summary>
+        private static void Throw(CCharacter op, string item, EGrenades grenade, Vector3 spot)
+        {
+            op.GetInventoryComponent().StoreItem(item, 1);
+            TCharAction act = new TCharAction();
             act.Action = ECharActions.THROW_GRENADE;
-            act.Destination = terrorist.transform.position + Vector3.left;
-            act.Parameter = (int)EGrenades.FLASH_BANG;
-            act.ItemToRemoveFromInv = "FlashBang";
+            act.Destination = spot;
+            act.Parameter = (int)grenade;
+            act.ItemToRemoveFromInv = item;
             act.APCost = op.GetCharDataComponent().GetCurrentActionAPCost(true);
             CCharacterManager.GetActiveCharActionManagerComp().InitAction(act);
-            LevelScene.RunUntil(terrorist.GetStateManagerComponent().IsShaken);
         }
 
         [Fact]

@@ -34,11 +34,7 @@ namespace ArmaTactics.Tests
             });
 
             // what the main menu's mission generator does
-            CTransLevelData.RequestInstance();
-            CTransLevelData.SetGeneratedMissionType(EGeneratedMissionType.MOVE_THROUGH);
-            CTransLevelData.SetLevelToLoadIdx(9, 1);
-            CTransLevelData.EnableGeneratedMission();
-            CLoaderScene.LoadLevel("Scene_Loader");
+            LoadGenerated(EGeneratedMissionType.MOVE_THROUGH);
             LevelScene.RunUntil(() => exitZone && exitZone.gameObject.activeSelf);
 
             CMissionObjective objective = exitZone.m_TiedToObjective[0];
@@ -72,16 +68,22 @@ namespace ArmaTactics.Tests
             });
 
             // what the main menu's mission generator does with its first choice, a mission of a random type
-            CTransLevelData.RequestInstance();
-            CTransLevelData.SetGeneratedMissionType(EGeneratedMissionType.RANDOM);
-            CTransLevelData.SetLevelToLoadIdx(9, 1);
-            CTransLevelData.EnableGeneratedMission();
-            CLoaderScene.LoadLevel("Scene_Loader");
+            LoadGenerated(EGeneratedMissionType.RANDOM);
             LevelScene.RunUntil(() => GameObject.Find("_Gameplay/[P Objective] Gen Mission Objective"));
 
             Assert.NotEqual(EGeneratedMissionType.RANDOM, CLevelInit.GetGeneratedMissionType());
             Assert.NotEmpty(CMissionObjective.GetFormatedObjectivesList(CMissionObjective.EMissionObjectiveType.PRIMARY, CMissionObjective.EMissionObjectiveState.NOTDEF));
             Assert.EndsWith(".", CGUIDatapad.GetGeneratedMissionObjText());
+        }
+
+        // what the main menu's mission generator does on Play: the type, the level, then the loader
+        static void LoadGenerated(EGeneratedMissionType type)
+        {
+            CTransLevelData.RequestInstance();
+            CTransLevelData.SetGeneratedMissionType(type);
+            CTransLevelData.SetLevelToLoadIdx(9, 1);
+            CTransLevelData.EnableGeneratedMission();
+            CLoaderScene.LoadLevel("Scene_Loader");
         }
 
         static GameObject Path(string path)
