@@ -1920,9 +1920,9 @@ public class CGUIMainMenu : MonoBehaviour
 	{
 		int countMaps= 0;
 		int randIdx = 0;
-		for(int i = 0; i > 5; i++)
+		for(int i = 0; i < 10; i++)
 		{
-			if(CLevelUnlocking.IsLevelUnlocked(campaginIdx, i))
+			if(CLevelUnlocking.GetLevelGenMissionUnlockState(i / 5 + 1, i % 5 + 1))
 				countMaps++;
 		}
 		
