@@ -10,6 +10,11 @@ public class CQualityDependantAsset : MonoBehaviour
         s_QualityDependantAssets.Add(gameObject);
     }
 
+    void OnDestroy()
+    {
+        s_QualityDependantAssets.Remove(gameObject);
+    }
+
     public static void RefreshQualityDepAssets()
     {
         foreach(GameObject asset in s_QualityDependantAssets)
