@@ -205,7 +205,7 @@ public partial class CGUIEnemyPanel : MonoBehaviour, IOnDemandUpdate
 		}
 			
 		// check for ammo
-		bool hasAmmo = CCharacterManager.GetActiveChar().GetWeaponManagerComponent().HasAmmo();
+		bool hasAmmo = !show || CCharacterManager.GetActiveChar().GetWeaponManagerComponent().HasAmmo();
 		
 		// no ammo feedback, only if you "select" an enemy from the map when you can't switch to him during combat
 		if( show && !hasAmmo && character == CCharacterManager.GetActiveChar() )
