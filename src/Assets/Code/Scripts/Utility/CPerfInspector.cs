@@ -77,6 +77,8 @@ public class CPerfInspector : MonoBehaviour
     {
         int fps = 0;
         int ms = 0;
+        s_GOsShaders.Clear();
+        s_UsedShaders.Clear();
        
 
         for (int i = 0; i < s_AllGOs.Length; i++)
