@@ -171,6 +171,9 @@ public class CTurnManager : MonoBehaviour
 
                     dyingChar.GetActionManagerComponent ().CreateAndInitAction (ECharActions.DEAD);
 
+                    s_Instance.m_InterruptActionCameraLock = false;
+                    s_TurnEndInProgress = false;
+
                     yield break;
                 }
 
@@ -313,6 +316,9 @@ public class CTurnManager : MonoBehaviour
                 CLevelBoundingBox.Update ();
 
                 EndTurn (false);
+
+                if (s_TurnEndInProgress)
+                    yield break;
             }
         }
 
