@@ -251,7 +251,7 @@ public class CGUIHUD : MonoBehaviour
             TweenColor.Begin(m_RotateCamButtR, 0.5f, Color.white);
             return;
         }
-        else if (m_RotateCamButtsVisible)
+        else if (!fade_in && m_RotateCamButtsVisible)
         {
 
 
