@@ -145,6 +145,11 @@ public partial class CCharWalkRange : MonoBehaviour
         }
         m_lastShowLocal = Time.time;
 
+        if (comp.m_coroutineShowLocal != null)
+        {
+            comp.KillPrecomputing();
+        }
+
         comp.m_coroutineShowLocal = comp.ShowLocal();
         comp.StartCoroutine(comp.m_coroutineShowLocal);
     }
@@ -207,7 +212,7 @@ public partial class CCharWalkRange : MonoBehaviour
     {
         int x, y, z;
 
-        if (s_Inited)
+        if (s_Inited && s_SampleGridWidth > 2 * (int)(GetMaxRadius() / c_SampleStep))
         {    
             // reset the sample grid
             for (x = 0; x < s_SampleGridWidth; x++)
@@ -629,7 +634,7 @@ public partial class CCharWalkRange : MonoBehaviour
         }
 
         // is someone already sampling I must kill it!
-        if (s_SamplingCharacter != null)
+        if (s_SamplingCharacter != null && s_SamplingCharacter != m_CharacterOwner)
         {
             CCharWalkRange comp = GetComponent(s_SamplingCharacter);
             comp.KillPrecomputing();
