@@ -63,6 +63,7 @@ public class CEffectBulletHit : MonoBehaviour
         }
 
         m_Emitter.SetActive(true);
+        m_Emitter.gameObject.GetComponent<ParticleEmitter>().emit = true;
         m_Emitter.transform.parent = transform;
         m_Emitter.transform.localPosition = Vector3.zero;
         m_Emitter.transform.rotation = Quaternion.FromToRotation(Vector3.up, -direction);
@@ -83,13 +84,14 @@ public class CEffectBulletHit : MonoBehaviour
     {
         yield return new WaitForSeconds(0.25f);
 
-        if (m_Emitter != null)
+        if (m_Emitter != null && m_Emitter.transform.parent == transform)
         {
             m_Emitter.gameObject.GetComponent<ParticleEmitter>().emit = false;
         }
 
         yield return new WaitForSeconds(2f);
-        m_Emitter.SetActive(false);
+        if (m_Emitter != null && m_Emitter.transform.parent == transform)
+            m_Emitter.SetActive(false);
         Destroy(gameObject);
     }
 }
