@@ -75,7 +75,7 @@ public class CCharPatrolling : MonoBehaviour
             }//if( RandWalkSpot != m_CurrWalkSpot )
         }//for (int Iter = 0; Iter < 1000; ++Iter)
 
-        return null;
+        return m_CurrWalkSpot;
     }
 
     public CCharWalkSpot GetNextPatrolPathSpot()
@@ -92,14 +92,15 @@ public class CCharPatrolling : MonoBehaviour
 
         if (m_CharPatrolPathLoopMode == ECharPatrolModeLoopType.THERE_AND_BACK)
         {
-            if (m_CurrPathSpotIdx == (m_WalkWaypoints.Length - 1) && m_CurrPathPatrolDirIsForward)
+            if (m_CurrPathSpotIdx >= (m_WalkWaypoints.Length - 1) && m_CurrPathPatrolDirIsForward)
             {
                 m_CurrPathPatrolDirIsForward = !m_CurrPathPatrolDirIsForward;
             }
-            else if( m_CurrPathSpotIdx == 0 && !m_CurrPathPatrolDirIsForward)
+            else if( m_CurrPathSpotIdx <= 0 && !m_CurrPathPatrolDirIsForward)
             {
                 m_CurrPathPatrolDirIsForward = !m_CurrPathPatrolDirIsForward;
             }
+            m_CurrPathSpotIdx = Mathf.Clamp(m_CurrPathSpotIdx, 0, m_WalkWaypoints.Length - 1);
         }
         else if( m_CharPatrolPathLoopMode == ECharPatrolModeLoopType.LOOP)
         {
