@@ -43,9 +43,10 @@ public class CCharVisAdjust : MonoBehaviour
 		if( Random.value > 0.5f ) {
 			if(mat.name == "Armafinity_PKK" || mat.name == "Armafinity_PKK(Clone)" || mat.name == "Armafinity_PKK (Instance)") {
 				if((bool)gameObject.transform.Find("HeadsArab")) {
+					GameObject arabHead = gameObject.transform.Find("HeadsArab").gameObject;
 					Object.Destroy( gameObject.transform.Find("Heads").gameObject );
-					gameObject.transform.Find("HeadsArab").gameObject.name = "Heads";
-					gameObject.transform.Find("Heads").gameObject.GetComponent<Renderer>().enabled = true;
+					arabHead.name = "Heads";
+					arabHead.GetComponent<Renderer>().enabled = true;
 				}
 			}
 		}
@@ -155,9 +156,10 @@ public class CCharVisAdjust : MonoBehaviour
         
 		// adjust heads for arab characters
 		if(charPath == "Prefabs/Characters/TerroristArabSet" && Random.value > 0.5f) {
+			GameObject arabHead = newChar.transform.Find("HeadsArab").gameObject;
 			Object.Destroy( newChar.transform.Find("Heads").gameObject );
-			newChar.transform.Find("HeadsArab").gameObject.name = "Heads";
-			newChar.transform.Find("Heads").gameObject.GetComponent<Renderer>().enabled = true;
+			arabHead.name = "Heads";
+			arabHead.GetComponent<Renderer>().enabled = true;
 		}
 		
         newChar.name = gameObject.name; 
