@@ -69,7 +69,7 @@ public class CMusic : MonoBehaviour {
         {
             if(state)
             {
-                s_Instance.m_ActPlayingTrack.GetComponent<AudioSource>().volume = s_Instance.GetTrackFullVolume(s_Instance.m_LastMusicStyle);
+                s_Instance.m_ActPlayingTrack.GetComponent<AudioSource>().volume = s_Instance.GetTrackFullVolume(s_Instance.m_LastMusicStyle) * s_MusicVolume;
                 if (!s_Instance.m_ActPlayingTrack.GetComponent<AudioSource>().isPlaying)
                 {
                     s_Instance.m_ActPlayingTrack.GetComponent<AudioSource>().Play();
@@ -116,7 +116,7 @@ public class CMusic : MonoBehaviour {
     public static void SwitchToActionStyle()
     {
         //in case actual playing style is AMBIENT use crossfade, simply play track if no music was playing
-        s_Instance.PlayTrackLocal(EMusicStyle.ACTION, s_Instance.m_LastMusicStyle == EMusicStyle.AMBIENT,s_Instance.m_LastTrackIndex);
+        s_Instance.PlayTrackLocal(EMusicStyle.ACTION, s_Instance.m_LastMusicStyle == EMusicStyle.AMBIENT,s_Instance.m_LastTrackIndex % s_Instance.m_ActionTracks.Count);
     }
 
     public static void PlayMissionSuccessTrack()
@@ -152,11 +152,11 @@ public class CMusic : MonoBehaviour {
             {
                 if (s_Instance.m_LastMusicStyle == EMusicStyle.ACTION)
                 {
-                    s_Instance.m_ActPlayingTrack.GetComponent<AudioSource>().volume = s_Instance.m_ActionVolumes[s_Instance.m_LastTrackIndex] * s_MusicVolume;
+                    s_Instance.m_ActPlayingTrack.GetComponent<AudioSource>().volume = s_Instance.GetTrackFullVolume(EMusicStyle.ACTION) * s_MusicVolume;
                 }
                 else if (s_Instance.m_LastMusicStyle == EMusicStyle.AMBIENT)
                 {
-                    s_Instance.m_ActPlayingTrack.GetComponent<AudioSource>().volume = s_Instance.m_AmbientVolumes[s_Instance.m_LastTrackIndex] * s_MusicVolume;
+                    s_Instance.m_ActPlayingTrack.GetComponent<AudioSource>().volume = s_Instance.GetTrackFullVolume(EMusicStyle.AMBIENT) * s_MusicVolume;
                 }
             }
         }
