@@ -143,19 +143,19 @@ public class CArmory : MonoBehaviour
 		string[] counts = itemsBought.Split(' ');
 
 		SetArmoryBoughtCount( "Weap M249"           , int.Parse( counts[0] ) );
-		SetArmoryBoughtCount( "Weap M4A1"           , int.Parse( counts[0] ) );
-		SetArmoryBoughtCount( "Weap M110"           , int.Parse( counts[0] ) );
-		SetArmoryBoughtCount( "Weap M1014"          , int.Parse( counts[0] ) );
-		SetArmoryBoughtCount( "FlashBang"           , int.Parse( counts[0] ) );
-		SetArmoryBoughtCount( "AdrenalineShot"      , int.Parse( counts[0] ) );
-		SetArmoryBoughtCount( "Medkit"              , int.Parse( counts[0] ) );
-		SetArmoryBoughtCount( "FragGrenade"         , int.Parse( counts[0] ) );
-		SetArmoryBoughtCount( "SmokeGrenade"        , int.Parse( counts[0] ) );
-		SetArmoryBoughtCount( "Morphine"            , int.Parse( counts[0] ) );
-		SetArmoryBoughtCount( "ProximityMine"       , int.Parse( counts[0] ) );
-		SetArmoryBoughtCount( "RemoteCtrlExplosives", int.Parse( counts[0] ) );
-		SetArmoryBoughtCount( "GrenadeEnhancer"     , int.Parse( counts[0] ) );
-		SetArmoryBoughtCount( "ExperiencePoints"    , int.Parse( counts[0] ) );
+		SetArmoryBoughtCount( "Weap M4A1"           , int.Parse( counts[1] ) );
+		SetArmoryBoughtCount( "Weap M110"           , int.Parse( counts[2] ) );
+		SetArmoryBoughtCount( "Weap M1014"          , int.Parse( counts[3] ) );
+		SetArmoryBoughtCount( "FlashBang"           , int.Parse( counts[4] ) );
+		SetArmoryBoughtCount( "AdrenalineShot"      , int.Parse( counts[5] ) );
+		SetArmoryBoughtCount( "Medkit"              , int.Parse( counts[6] ) );
+		SetArmoryBoughtCount( "FragGrenade"         , int.Parse( counts[7] ) );
+		SetArmoryBoughtCount( "SmokeGrenade"        , int.Parse( counts[8] ) );
+		SetArmoryBoughtCount( "Morphine"            , int.Parse( counts[9] ) );
+		SetArmoryBoughtCount( "ProximityMine"       , int.Parse( counts[10] ) );
+		SetArmoryBoughtCount( "RemoteCtrlExplosives", int.Parse( counts[11] ) );
+		SetArmoryBoughtCount( "GrenadeEnhancer"     , int.Parse( counts[12] ) );
+		SetArmoryBoughtCount( "ExperiencePoints"    , int.Parse( counts[13] ) );
 	}
 
 	// this is to reset per character state info (on each level entered)
@@ -278,6 +278,8 @@ public class CArmory : MonoBehaviour
 		{
 			if (filter == EInvItemType.NOTDEF || filter == s_ArmoryItems[t].itemType.m_ItemType)
 			{
+				if (getBoughtOnly && CArmory.GetArmoryBoughtCount(s_ArmoryItems[t].itemType) < 1)
+					continue; // not bought yet, so it is not counted for the filtered index
 				if (internIdx == idx) 
 				{ // found our guy!
 					if (getBoughtOnly)
