@@ -139,6 +139,7 @@ public class CCharMovement : MonoBehaviour {
 		m_CCharacter.GetAnimationComponent().InitMovementBlendMix(m_ShortDistanceMovement);
 		
 		StopAllCoroutines();
+		m_CharIsTurning = false;
 		
 		StartCoroutine(MoveToDestLoop(dest_pos, dest_envelope, stop_dist));
 	}
@@ -317,7 +318,7 @@ public class CCharMovement : MonoBehaviour {
 			CLevelSpecificLogic levelScript = CLevelSpecificLogic.GetScriptForCurrentLevel();
 			if(levelScript != null)
 			{
-				levelScript.OnCharacterTakesCover(CCharacterManager.GetActiveChar(), dest_envelope);
+				levelScript.OnCharacterTakesCover(m_CCharacter, dest_envelope);
 			}
 		}
 		else
@@ -431,6 +432,7 @@ public class CCharMovement : MonoBehaviour {
 			if(instant)
 			{
 				StopAllCoroutines();
+				m_CharIsTurning = false;
 				m_NavMeshAgent.Stop();
 				m_NavMeshAgent.speed = 0;
 				m_NavMeshAgent.destination = transform.position; // Fix annoying spin-aroung-the-nav-dest-bug, when char ask to stop					
