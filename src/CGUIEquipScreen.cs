@@ -185,6 +185,8 @@ public class CGUIEquipScreen : MonoBehaviour
 
 		m_CurrPrevItemPath = itemPath;
 		m_PreviewItemGO = CItemPreview.PreviewModel(itemPath, m_PreviewItemGO);
+		if (!m_PreviewItemGO)
+			return;
 
 		m_PreviewItemGO.transform.localPosition += Vector3.up*m_PreviewYDelta;
 		m_PreviewItemGO.transform.localScale *= m_CurrPreviewModelScale;

@@ -15,7 +15,10 @@ public class CItemPreview : MonoBehaviour
 		}
 
 		// load new
-		currPreviewModel = Instantiate( Resources.Load( itemPath ) ) as GameObject;
+		UnityEngine.Object loadedModel = Resources.Load( itemPath );
+		if (!loadedModel)
+			return null;
+		currPreviewModel = Instantiate( loadedModel ) as GameObject;
 
 		if (!currPreviewModel)
 			return null;

@@ -393,6 +393,8 @@ public class CGUIArmory : MonoBehaviour
 		
 		m_CurrPrevItemPath 	= itemPath;
 		m_PreviewItemGO		= CItemPreview.PreviewModel(itemPath, m_PreviewItemGO);
+		if (!m_PreviewItemGO)
+			return;
 		
 		// adjust
 		m_PreviewItemGO.transform.localPosition += (Vector3.up * m_PreviewYDelta);
