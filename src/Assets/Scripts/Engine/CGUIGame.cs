@@ -255,7 +255,9 @@ public class CGUIGame : MonoBehaviour {
 		s_Instance.m_PortraitButton.GetComponent<Collider>().enabled = state;
 		for (int idx = 0; idx < 4; idx++) {
 			s_Instance.m_BasicButtons[idx].GetComponent<Collider>().enabled = state;
-			m_TeamButtons[idx].GetComponent<Collider>().enabled = state;
+			if (m_TeamButtons[idx] != null) {
+				m_TeamButtons[idx].GetComponent<Collider>().enabled = state;
+			}
 		}
 	}
 	
