@@ -30,6 +30,7 @@ public class CTriggerZone : MonoBehaviour
 	public bool					m_QuickStateRefresh = false;
 	
 	private bool				m_IsActive = true;
+	private bool				m_UsedUp = false;
 	private bool				m_CenterInEditorWindow;
 	public bool 				m_IsInsideHouse = false;
 	private GameObject			m_HidesRoofGO;
@@ -163,7 +164,7 @@ public class CTriggerZone : MonoBehaviour
 				m_AreaGO.SetActive(m_IsActive);
 			}
 			prevIsActive = m_IsActive;
-			m_IsActive = AreConditionsTrue();
+			m_IsActive = !m_UsedUp && AreConditionsTrue();
 			
 			if (m_QuickStateRefresh)
 				wait_time = Random.Range(0.1f, 0.2f);
@@ -397,6 +398,7 @@ public class CTriggerZone : MonoBehaviour
 		{
 			Debug.Log("TriggerZone.InitTriggerEntryActions(): single-shot zone used up, disabling");
 			m_IsActive = false;
+			m_UsedUp = true;
 		}
 
 		StartCoroutine(OnTriggerEnteredDelayed(other));
