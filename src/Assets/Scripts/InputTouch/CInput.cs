@@ -178,6 +178,7 @@ public class CInput : MonoBehaviour
 		{
 			Debug.LogWarning ("CInput.Awake(): another instance exists, getting out of its way");
 			Destroy (this);
+			return;
 		}
 
 		s_Instance = this;
