@@ -125,8 +125,7 @@ public class CMortarExplosion : MonoBehaviour
             {
                 if (ex.DecreaseCountdown())
                 {
-                    EvaluateMortarExplosions(); // After explosion detected, re-roll another spot
-					break;
+                    continue; // After explosion detected, ActivateSpots re-rolls another spot
 				}
             }
             else
@@ -295,6 +294,10 @@ public class CMortarExplosion : MonoBehaviour
                     EnableMortarFire(true);
                 }
 
+                if (isActive != ex.m_Active)
+                {
+                    s_CurrentlyActiveCount += isActive ? 1 : -1;
+                }
                 ex.m_Active = isActive;
                 if (ex.m_ParticleSystem)
                 {
