@@ -370,16 +370,16 @@ public class CText : MonoBehaviour
 		{
 			if ( text_name.EndsWith("_GPVER") )
 			{
-				return GetText( text_name.Substring(0, text_name.Length - 6), character, out file_name, true);
+				return GetText( text_name.Substring(0, text_name.Length - 6), string.Empty, out file_name, true);
 			}
 			else
 			if ( text_name.EndsWith("_NOGPVER") )
 			{
-				return GetText( text_name.Substring(0, text_name.Length - 8), character, out file_name, true);
+				return GetText( text_name.Substring(0, text_name.Length - 8), string.Empty, out file_name, true);
 			}
 			else
 			{
-				return GetText( text_name + "_GPVER", character, out file_name, true );
+				return GetText( text_name + "_GPVER", string.Empty, out file_name, true );
 			}
 		}
 
@@ -778,7 +778,7 @@ public class CText : MonoBehaviour
 					if ( theSpeaker == "\r" )
 						theSpeaker = string.Empty;
 					
-					xmlString = "<" + theID + " text=\"" + theText + "\" character=\"" + theSpeaker2 + "\" comment=\"\" />";
+					xmlString = "<" + theID + " text=\"" + System.Security.SecurityElement.Escape(theText) + "\" character=\"" + System.Security.SecurityElement.Escape(theSpeaker2) + "\" comment=\"\" />";
 
 					writer.WriteLine(xmlString);
 				}
