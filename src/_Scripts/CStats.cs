@@ -412,7 +412,7 @@ public class CStats : MonoBehaviour
                         break;
                     case EGameStatValType.FLOAT:
                         float floatVal = 0;
-                        float.TryParse(strVal, out floatVal);
+                        float.TryParse(strVal.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out floatVal);
                         stat.StoreFloat(floatVal, false);
                         break;
                     case EGameStatValType.INT:

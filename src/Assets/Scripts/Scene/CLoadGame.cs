@@ -2,6 +2,7 @@
 
 using System.IO;
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 using System.Collections.Generic;
 
@@ -226,28 +227,28 @@ public class CLoadGame : MonoBehaviour
                                             break;
                                         }
                                     case "CameraPosX":
-                                        cameraPos.x = float.Parse(reader.Value);
+                                        cameraPos.x = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "CameraPosY":
-                                        cameraPos.y = float.Parse(reader.Value);
+                                        cameraPos.y = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "CameraPosZ":
-                                        cameraPos.z = float.Parse(reader.Value);
+                                        cameraPos.z = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "CharTurnsBeforeDeath":
                                         charTurnsBeforeDies = int.Parse(reader.Value);
                                         break;
                                     case "CameraRotX":
-                                        cameraRot.x = float.Parse(reader.Value);
+                                        cameraRot.x = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "CameraRotY":
-                                        cameraRot.y = float.Parse(reader.Value);
+                                        cameraRot.y = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "CameraRotZ":
-                                        cameraRot.z = float.Parse(reader.Value);
+                                        cameraRot.z = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "CameraRotW":
-                                        cameraRot.w = float.Parse(reader.Value);
+                                        cameraRot.w = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "CameraMode":
                                         cameraMode = reader.Value;
@@ -308,13 +309,13 @@ public class CLoadGame : MonoBehaviour
                                         strategySeenAtTurn = int.Parse(reader.Value);
                                         break;
                                     case "GeneralAIData_PlrChar_LastKnownPositionX":
-                                        strategySeenLastKnPosX = float.Parse(reader.Value);
+                                        strategySeenLastKnPosX = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "GeneralAIData_PlrChar_LastKnownPositionY":
-                                        strategySeenLastKnPosY = float.Parse(reader.Value);
+                                        strategySeenLastKnPosY = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "GeneralAIData_PlrChar_LastKnownPositionZ":
-                                        strategySeenLastKnPosZ = float.Parse(reader.Value);
+                                        strategySeenLastKnPosZ = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "GeneralAIData_PlrChar_SeenByEnemies":
                                         strategySeenByEnemies.Add(reader.Value);
@@ -327,13 +328,13 @@ public class CLoadGame : MonoBehaviour
                                         tacticalSeenAtTurn = int.Parse(reader.Value);
                                         break;
                                     case "GeneralAIData_OpChar_LastKnownPositionX":
-                                        tacticalSeenLastKnPosX = float.Parse(reader.Value);
+                                        tacticalSeenLastKnPosX = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "GeneralAIData_OpChar_LastKnownPositionY":
-                                        tacticalSeenLastKnPosY = float.Parse(reader.Value);
+                                        tacticalSeenLastKnPosY = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "GeneralAIData_OpChar_LastKnownPositionZ":
-                                        tacticalSeenLastKnPosZ = float.Parse(reader.Value);
+                                        tacticalSeenLastKnPosZ = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "GeneralAIData_OpChar_SeenByEnemies":
                                         tacticalSeenByEnemies.Add(reader.Value);
@@ -349,25 +350,25 @@ public class CLoadGame : MonoBehaviour
                                         charHP = int.Parse(reader.Value);
                                         break;
                                     case "CharPosX":
-                                        charPos.x = float.Parse(reader.Value);
+                                        charPos.x = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "CharPosY":
-                                        charPos.y = float.Parse(reader.Value);
+                                        charPos.y = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "CharPosZ":
-                                        charPos.z = float.Parse(reader.Value);
+                                        charPos.z = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "CharRotX":
-                                        charRot.x = float.Parse(reader.Value);
+                                        charRot.x = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "CharRotY":
-                                        charRot.y = float.Parse(reader.Value);
+                                        charRot.y = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "CharRotZ":
-                                        charRot.z = float.Parse(reader.Value);
+                                        charRot.z = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "CharRotW":
-                                        charRot.w = float.Parse(reader.Value);
+                                        charRot.w = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "CharVisVariant":
                                         charVisVariant = reader.Value;
@@ -490,13 +491,13 @@ public class CLoadGame : MonoBehaviour
                                         aiExplosionHeard = reader.Value == "true";
                                         break;
                                     case "CharLastExplosionPositionX":
-                                        aiLastExplosionPositionX = float.Parse(reader.Value);
+                                        aiLastExplosionPositionX = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "CharLastExplosionPositionY":
-                                        aiLastExplosionPositionY = float.Parse(reader.Value);
+                                        aiLastExplosionPositionY = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "CharLastExplosionPositionZ":
-                                        aiLastExplosionPositionZ = float.Parse(reader.Value);
+                                        aiLastExplosionPositionZ = float.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case "KillTrigName":
                                         killTrZoneName = reader.Value;
@@ -551,12 +552,14 @@ public class CLoadGame : MonoBehaviour
                                 {
                                     CCharacter plrChar = CCharacterManager.GetAnyCharForName(strategyActiveChar);
                                     CCharacterManager.AddToGlobalVisList(true, plrChar, strategySeenAtTurn, new Vector3(strategySeenLastKnPosX, strategySeenLastKnPosY, strategySeenLastKnPosZ), strategySeenByEnemies);
+                                    strategySeenByEnemies = new List<string>();
                                 }
                                 break;
                             case "GeneralAIData_OpChar":
                                 {
                                     CCharacter opChar = CCharacterManager.GetAnyCharForName(tacticalActiveChar);
                                     CCharacterManager.AddToGlobalVisList(false, opChar, tacticalSeenAtTurn, new Vector3(tacticalSeenLastKnPosX, tacticalSeenLastKnPosY, tacticalSeenLastKnPosZ), tacticalSeenByEnemies);
+                                    tacticalSeenByEnemies = new List<string>();
                                 }
                                 break;
                             case "TriggerZone":
