@@ -118,7 +118,7 @@ public class PrestarterScript : MonoBehaviour
             int campIdx = Registry.RestoreInt("AT_CurrentCampaign", -1);
             int levelIdx = Registry.RestoreInt("AT_CurrentLevel", -1);
 
-            if (campIdx > 0 && levelIdx > 0)
+            if (campIdx >= 0 && levelIdx >= 0)
             {
                 // always load saved game state when we have one
                 CTransLevelData.SetLoadSavedGameOnInit(haveSavedGame);
@@ -138,6 +138,7 @@ public class PrestarterScript : MonoBehaviour
                         //sort of hack - just wait or the user wont see the message
                         yield return new WaitForSeconds(5);
                         haveSavedGame = false;
+                        CTransLevelData.SetLoadSavedGameOnInit(false);
                     }
                 }
 
