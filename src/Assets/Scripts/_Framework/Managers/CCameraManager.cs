@@ -223,6 +223,7 @@ public class CCameraManager : MonoBehaviour {
     /// </summary>
     public static void StopCamFocusListCor() {
         s_Instance.StopCamFocusListCoroutine();
+        s_Instance.m_CharToFocusOnList.Clear();
     }
 
     private void StopCamFocusListCoroutine() {
@@ -632,7 +633,7 @@ public class CCameraManager : MonoBehaviour {
             SwitchBackFromActionCamera();
         }
 
-        s_LastSwitchedActionCamera = chr.GetActionGamerasComponent().ChooseCameraByActionType(EActionCameraType.RUN, targetPos, param);
+        s_LastSwitchedActionCamera = chr.GetActionGamerasComponent().ChooseCameraByActionType(actionCameraType, targetPos, param);
 
         GetStrategyCamera().gameObject.SetActive(false);
 
@@ -727,6 +728,7 @@ public class CCameraManager : MonoBehaviour {
 
     public static void StopCameraFocusing() {
         s_Instance.StopCamFocusListCoroutine();
+        s_Instance.m_CharToFocusOnList.Clear();
     }
 
     public static bool IsCameraFocusing() {
