@@ -634,7 +634,7 @@ public class CCharacter : MonoBehaviour {
 	}
 
 	public bool IsInPlay() {
-		return GetCharState() != ECharStates.INCAPACITATED && GetCharState() != ECharStates.INCAPACITATED && GetCharState() != ECharStates.SLEEPING;
+		return GetCharState() != ECharStates.DEAD && GetCharState() != ECharStates.INCAPACITATED && GetCharState() != ECharStates.SLEEPING;
 	}
 
 	public bool IsIdle() {
