@@ -34,9 +34,16 @@ public class CItemScreenText : MonoBehaviour, IOnDemandUpdate
         CCameraManager.AddUpdateAfter(this);
     }
 
+    private void OnEnable()
+    {
+        if (m_Label)
+            m_Label.enabled = true;
+    }
+
     private void OnDisable()
     {
-        Remove();
+        if (m_Label)
+            m_Label.enabled = false;
     }
 
     private void OnDestroy()
