@@ -33,7 +33,7 @@ static class CLevelBoundingBox
     static public void Update()
     {
         Renderer[] renderers = GameObject.FindObjectsOfType<Renderer>();
-        s_forRenderables = new Bounds();
+        s_forRenderables = renderers.Length > 0 ? renderers[0].bounds : new Bounds();
         foreach (Renderer r in renderers)
         {
             s_forRenderables.Encapsulate(r.bounds);
@@ -41,13 +41,22 @@ static class CLevelBoundingBox
 
         CCharacter[] characters = GameObject.FindObjectsOfType<CCharacter>();
         s_forCharacters = new Bounds();
+        bool firstCharacter = true;
         foreach (CCharacter c in characters)
         {
             GameObject go = c.gameObject;
             CapsuleCollider cc = go.GetComponent<CapsuleCollider>();
             if (cc != null && cc != null)
             {
-                s_forCharacters.Encapsulate(cc.bounds);
+                if (firstCharacter)
+                {
+                    s_forCharacters = cc.bounds;
+                    firstCharacter = false;
+                }
+                else
+                {
+                    s_forCharacters.Encapsulate(cc.bounds);
+                }
             }
         }
 
