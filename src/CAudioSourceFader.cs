@@ -14,7 +14,7 @@ public class CAudioSourceFader : MonoBehaviour
     ////////////////////////////
     void OnDestroy()
     {
-        s_AudioSources.Clear();
+        s_AudioSources.Remove(this);
     }
 	////////////////////////////
 	public static void FadeOutAll(float time)
