@@ -171,13 +171,16 @@ public class CCharRing : MonoBehaviour
 			return;
 		}
 		
-		if (newRingType == ECharRingType.HIDDEN) {
+		if (!m_Character.GetCharVisibility()) {
 
 			if (m_RingGO)
-				m_RingGO.SetActive(true);
+				m_RingGO.SetActive(false);
 			
 			if (m_APRingGO)
 				RefreshAPRing ();
+
+			m_CurrentRingType = ECharRingType.HIDDEN;
+			return;
 		}
 		
 		if (m_Character.GetCurrenCharVisMode () == ECharVisualMode.INVISIBLE || m_Character.GetCurrState () == ECharStates.DEAD || m_Character.GetCurrState () == ECharStates.SLEEPING) {
