@@ -52,6 +52,7 @@ public class CCoverEnvSilhouette : MonoBehaviour
 	{
 		s_Instance = null;
 		s_SnapEnvelope = null;
+		s_UsedEnvelopes.Clear();
 	}
 	
 	void CreateSilhouettesPool()
@@ -263,7 +264,8 @@ public class CCoverEnvSilhouette : MonoBehaviour
 		UnHighliteCurrSnapEnv();
 		
 		s_SnapEnvelopeIdx = -1;
-		IsCoverEnvSilhouettePresent(envelope, envelopeIdx, out s_SnapEnvelopeIdx);
+		if (!IsCoverEnvSilhouettePresent(envelope, envelopeIdx, out s_SnapEnvelopeIdx))
+			return;
 		s_SnapEnvelope = envelope;
 		
 		if (showAsInvalid)
