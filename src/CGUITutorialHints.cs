@@ -102,7 +102,7 @@ public class CGUITutorialHints : MonoBehaviour
 
 	public static void ButtonPressed()
 	{		
-		if (s_Instance.m_CurrTextShownNum == s_Instance.m_TotalTextsToShow)
+		if (s_Instance.m_CurrTextShownNum >= s_Instance.m_TotalTextsToShow)
 		{
 			HideTutorialHint();	
 		}
