@@ -229,7 +229,7 @@ public class CGameServicesAndroid : CGameServicesLocal {
 							d.data = data;
 						} else {
 							Debug.Log("CGameServicesAndroid: Cloud file is empty, loading local file");
-							base.StartDownload(lastFileId);
+							base.StartDownload(d.fileId);
 						}
 					} else
 						d.status = EDownloadStatus.IO_ERROR;
