@@ -125,8 +125,8 @@ public class CLevelSpotSelection : MonoBehaviour, IOnDemandUpdate
 		}
 
 		IsNearTiggerZone( hit.point, 0f, out s_InsideTriggetZone );
+		if( s_PrevInsideTriggerZone && s_PrevInsideTriggerZone != s_InsideTriggetZone ) { s_PrevInsideTriggerZone.GhostDestLeftZone(); }
 		if( s_InsideTriggetZone && s_PrevInsideTriggerZone != s_InsideTriggetZone )	{ s_InsideTriggetZone.GhostDestEnteredZone(); }
-		else if( s_PrevInsideTriggerZone && !s_InsideTriggetZone ) { s_PrevInsideTriggerZone.GhostDestLeftZone(); }
 		s_PrevInsideTriggerZone = s_InsideTriggetZone;
 	}
 

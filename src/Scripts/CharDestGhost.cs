@@ -539,13 +539,14 @@ public class CCharDestGhost : MonoBehaviour, IOnDemandUpdate
         bool is_near_char = IsNearChar(rhit.point, 0.3f);
         IsNearTiggerZone(rhit.point, 0.0f, out s_InsideTriggetZone);
 
+        if (s_PrevInsideTriggerZone && s_PrevInsideTriggerZone != s_InsideTriggetZone)
+        {
+            s_PrevInsideTriggerZone.GhostDestLeftZone();
+        }
+
         if (s_InsideTriggetZone && s_PrevInsideTriggerZone != s_InsideTriggetZone)
         {
             s_InsideTriggetZone.GhostDestEnteredZone();
-        }
-        else if (s_PrevInsideTriggerZone && !s_InsideTriggetZone)
-        {
-            s_PrevInsideTriggerZone.GhostDestLeftZone();
         }
 
         s_PrevInsideTriggerZone = s_InsideTriggetZone;
