@@ -576,6 +576,7 @@ public class CCharWeaponManager : MonoBehaviour
 
 		m_UpgradeHitProbBonus 		= 0.0f;
 		m_UpgradeExtraAmmo			= 0;
+		m_UpgradeSilencerAvailable	= false;
 
 		for( int i = 0; i < uq_count; ++i )
 		{
@@ -601,6 +602,9 @@ public class CCharWeaponManager : MonoBehaviour
 
 		if( m_WeaponType == EWeaponType.LIGHT_MACHINE_GUN || m_WeaponType == EWeaponType.SHOTGUN )
 			m_UpgradeSilencerAvailable = false;
+
+		if( !m_UpgradeSilencerAvailable )
+			m_SilencerActive = false;
 	}
 
 
