@@ -141,7 +141,7 @@ public class CEventTrigger : MonoBehaviour
 		{
 			conditionsBlocked = true;
 		}
-		this.m_CondWereMetOnLastCheck = conditionsBlocked;
+		this.m_CondWereMetOnLastCheck = !conditionsBlocked && (triggerRan || !this.m_InitedOnShotHeard);
 		return triggerRan;
 	}
 
