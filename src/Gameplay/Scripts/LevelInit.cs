@@ -922,8 +922,6 @@ public class CLevelInit : MonoBehaviour
 		}
 		
 		m_LevelInitedTimes++;
-		
-		InitialGameFadeInStatic();
 	}
 	
 	//Stuff to call when the player Leaves or completes a level
