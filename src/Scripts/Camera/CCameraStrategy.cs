@@ -161,6 +161,7 @@ public class CCameraStrategy : MonoBehaviour
 	{
 		if (!CLevelInit.IsPlayableLvl())
 		{
+			enabled = false;
 			return;
 		}
 
@@ -534,6 +535,7 @@ public class CCameraStrategy : MonoBehaviour
 		Vector3 vménan = m_PivotPosition;
 		float dist = (targetPos - vménan).magnitude;
 		float timeForMove = GetTimeForMove(dist);
+		m_LastFOV = m_Camera.fieldOfView;
 		m_ReturnToLastFOV = false;
 		Move(targetPos);
 		if (m_LastFOV > zoomTarget)
