@@ -602,7 +602,7 @@ public class CCharDestGhost : MonoBehaviour, IOnDemandUpdate
 
         // Check if move-destination is valid (CLevelInit.GetMoveOnlyInsideArea())
         if (CLevelInit.GetMoveOnlyInsideArea() &&
-	        Vector3.Distance(s_TappedPosition, CLevelInit.GetMoveAreaCenter()) > CLevelInit.GetMoveAreaMaxDistFromCenter())
+	        Vector3.Distance(s_CurrentSpot, CLevelInit.GetMoveAreaCenter()) > CLevelInit.GetMoveAreaMaxDistFromCenter())
         {
             spot_validity = ESpotValidity.INVALID_AREA;
             location_not_valid = true;
