@@ -91,12 +91,13 @@ public class CGUIArmory : MonoBehaviour
 		RefreshPrevNextButtons();
 		
 		// new selected item index (which stays the same, but their shifted positions makes them act as if new)
-		++s_Instance.m_SelItemIdx;
+		if (s_Instance.m_SelItemIdx >= 0 && ++s_Instance.m_SelItemIdx >= ITEM_CHOOSING_BAR_SIZE)
+			s_Instance.m_SelItemIdx = -1;	// scrolled out of the bar
 	}
 	
 	void ShowNextItem()
 	{
-		if (CArmory.GetArmoryItemCount(s_Instance.m_CurrFilterValue, false) == s_Instance.m_FirstItemShownIdx + ITEM_CHOOSING_BAR_SIZE)
+		if (CArmory.GetArmoryItemCount(s_Instance.m_CurrFilterValue, false) <= s_Instance.m_FirstItemShownIdx + ITEM_CHOOSING_BAR_SIZE)
 			return;									// we have reached the end of our list
 		if (m_ShowingUpgrades)
 			return;
@@ -106,7 +107,8 @@ public class CGUIArmory : MonoBehaviour
 		RefreshPrevNextButtons();
 		
 		// new selected item index (which stays the same, but their shifted positions makes them act as if new)
-		--s_Instance.m_SelItemIdx;
+		if (s_Instance.m_SelItemIdx >= 0)
+			--s_Instance.m_SelItemIdx;
 	}
 	
 	void GamepadScrollRight()
@@ -305,7 +307,7 @@ public class CGUIArmory : MonoBehaviour
 			m_UpgradeStars[i].gameObject.SetActive(false);
 		
 		
-		if (m_SelItemIdx == -1)
+		if (m_SelItemIdx == -1 || !m_ShownItems[m_SelItemIdx])
 		{
 			m_SelItemInArmory.text	= string.Empty;
 			m_SelItemUpgradeText.text = string.Empty;
@@ -461,6 +463,9 @@ public class CGUIArmory : MonoBehaviour
 	
 	bool CanBuyItem(CInvItemDef item)
 	{
+		if (!m_ShownItems[m_SelItemIdx])
+			return false;
+		
 		// don't let the user buy the grenade enhancement twice
 		if (m_ShownItems[m_SelItemIdx].name == "GrenadeEnhancer"
 			&& Registry.RestoreBool("DefaultPlayer_Inv_GrenadeEnhancementBought", false))
