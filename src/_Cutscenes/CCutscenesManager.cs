@@ -159,6 +159,7 @@ public class CCutscenesManager : MonoBehaviour
     public static void StartCutsceneDelayed(string name)
     {
         s_Instance.m_CutsceneToRunAfterDelay    = name;
+        s_Instance.gameObject.SetActive(true);
         s_Instance.StartCoroutine(s_Instance.StartCutsceneDelay());
     }
 
