@@ -183,7 +183,7 @@ public class CCombatMath : MonoBehaviour
         bool targetHasGreatCover = attacker.GetSensesComponent().HasTargetGreatCover(target);
         bool targetInExtraCover = target.GetStateManagerComponent().GetCurrentSpecialState() == ESpecialStates.EXTRA_COVER;
         bool attackingThroughSmoke = CTools.IsSmokeBetweenChars(attacker, target);
-        bool attackerIsShaken = target.GetStateManagerComponent().IsShaken();
+        bool attackerIsShaken = attacker.GetStateManagerComponent().IsShaken();
         bool silencerAttached = attacker.GetWeaponManagerComponent().HasSilencerAttached();
         bool targetIsLying = !target.GetMovementComponent().IsStanding();
 
@@ -235,7 +235,7 @@ public class CCombatMath : MonoBehaviour
                             recourse = c_RecourseCoverGoodVeteranMode; //-60%
                     }
 
-                    hitProb -= recourse;
+                    hitProb += recourse;
                     calcString += ", cover recourse (" + recourse*100f + ")";
                 }
 
@@ -244,7 +244,7 @@ public class CCombatMath : MonoBehaviour
                 {
                     if(coverQuality > 0f || targetHasGreatCover)
                     {
-                        hitProb -= c_RecourseExtraCover; //-50%
+                        hitProb += c_RecourseExtraCover; //-50%
                         if (!CLevelInit.IsVeteranModeEnabled() && target.IsOperator())
 							hitProb *= 0.9f;
 						calcString += ", defence recourse (" + c_RecourseExtraCover*100f + ")";
