@@ -26,6 +26,7 @@ public class CLevelRoof : MonoBehaviour {
     }
     
     void OnDestroy () {
+        s_LvlRoofs.Remove(gameObject);
         s_RoofsVisible = true;
     }
 
