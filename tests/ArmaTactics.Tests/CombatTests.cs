@@ -147,6 +147,12 @@ namespace ArmaTactics.Tests
             Assert.Equal(1, CStats.GetIntStatVal(EStats.TERRORISTS_TIMES_FIRED));   // a shot, then a move closer
             Assert.True(Vector3.Distance(terrorist.transform.position, op.transform.position) < Vector3.Distance(start, op.transform.position));
             Assert.Equal(2, op.GetCharDataComponent().GetCurrAP());
+
+            Input.SetKey(KeyCode.End, true);    // end turn pressed again while the player's turn is announced: ignored
+            EngineHost.Step(2);
+            Input.SetKey(KeyCode.End, false);
+            EngineHost.Step(60);
+            Assert.Equal(ETurnState.WAITING_FOR_PLR_ACTION, CTurnManager.GetCurrState());
         }
     }
 }
