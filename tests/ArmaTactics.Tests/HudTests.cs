@@ -28,6 +28,21 @@ namespace ArmaTactics.Tests
         }
 
         [Fact]
+        public void ItemWithAScreenTextStaysInAMissionWhereItsTextIsHidden()
+        {
+            GameObject item = null;
+            LevelScene.Load(chars =>
+            {
+                LevelScene.AddOperators(chars);
+                item = new GameObject("Bomb");  // a level item showing a value (CValueStorage's display item)
+                item.AddComponent<CItemScreenText>();
+            });
+
+            Assert.True(item != null);
+            Assert.False(GameObject.Find("ItemScreenText_Bomb").GetComponent<UILabel>().enabled);
+        }
+
+        [Fact]
         public void MenuButtonPausesTheGameUnderThePauseMenuWhoseContinueButtonResumesIt()
         {
             LevelScene.Load(chars => LevelScene.AddOperators(chars));
