@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -23,6 +24,27 @@ namespace ArmaTactics.Tests
             Assert.True(CLoadGame.Load());
 
             Assert.True(CMortarExplosion.IsMortarFireActive());
+        }
+
+        [Fact]
+        public void AutosaveMadeInFrenchIsResumedWithTheOperatorsWhereTheyWere()
+        {
+            LevelScene.Load(chars => LevelScene.AddOperators(chars));
+            CGameServicesAbstraction.RequestInstance();
+            LevelScene.RunUntil(CGameServicesAbstraction.Ready);
+            Transform marco = GameObject.Find("_Characters/Operator2").transform;
+            marco.position = new Vector3(4.5f, 0.0f, 2.25f);
+
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("fr-FR");  // the device's language when the level was left
+            try { Assert.True(CSaveGame.Save()); }
+            finally { CultureInfo.CurrentCulture = culture; }
+            marco.position = Vector3.zero;
+            Assert.True(CGameServicesAbstraction.StartDownload(EFileId.AUTOSAVE));
+            LevelScene.RunUntil(() => CGameServicesAbstraction.IsDownloadResolved(EFileId.AUTOSAVE));
+            Assert.True(CLoadGame.Load());
+
+            Assert.Equal(new Vector3(4.5f, 0.0f, 2.25f), GameObject.Find("_Characters/Operator2").transform.position);
         }
     }
 }
