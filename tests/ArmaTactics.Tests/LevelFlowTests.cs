@@ -116,6 +116,25 @@ namespace ArmaTactics.Tests
         }
 
         [Fact]
+        public void DelayedCutsceneEventPlaysTheCutsceneOfAManagerThatWaitsDeactivated()
+        {
+            LevelScene.Load(chars =>
+            {
+                LevelScene.AddOperators(chars);
+                GameObject cutscenes = new GameObject("_Cutscenes");   // a level's cutscenes: the manager, its sequencers under it
+                cutscenes.transform.parent = chars.transform;
+                GameObject outro = new GameObject("Outro");
+                outro.transform.parent = cutscenes.transform;
+                outro.AddComponent<USSequencer>();
+                outro.AddComponent<CCutscene>().m_InternalName = "Outro";
+                cutscenes.AddComponent<CCutscenesManager>().m_DeactivateOnAwake = true;
+            });
+            CGameEvents.ProcessGameEvents(EGameEvent.START_CUTSCENE_DELAYED, "Outro"); // as a trigger zone runs it
+
+            LevelScene.RunUntil(CCutscenesManager.IsCutsceneModeActive);
+        }
+
+        [Fact]
         public void ConditionsSavedAsCSaveGameWritesThemComeBackAsCLoadGameReadsThem()
         {
             CConditions.Clear();

@@ -46,5 +46,39 @@ namespace ArmaTactics.Tests
 
             Assert.Equal(new Vector3(4.5f, 0.0f, 2.25f), GameObject.Find("_Characters/Operator2").transform.position);
         }
+
+        [Fact]
+        public void ResumedShellDueInTwoTurnsIsStillDueAfterTheNextTurnWhenAnotherExplodes()
+        {
+            CMortarExplosion late = null, early = null;
+            LevelScene.Load(chars =>
+            {
+                LevelScene.AddOperators(chars);
+                LevelScene.AddCharacter(chars, "Terrorist1", ECharType.TERRORIST, new Vector3(0f, 0f, 12f));
+                late = Shell(chars, "Mortar1", new Vector3(40f, 0f, 40f));
+                early = Shell(chars, "Mortar2", new Vector3(-40f, 0f, 40f));
+            });
+            CMortarExplosion.SetFromSave("Mortar1", true, false, 2, 0);    // as a resumed autosave sets the shelling
+            CMortarExplosion.SetFromSave("Mortar2", true, false, 1, 0);
+
+            LevelScene.Click("_GUIHUD/GUICamera/Anchor/Panel HUD/Anchor BR/EndTurn/ButtonEndTurn");
+            LevelScene.RunUntil(() => CTurnManager.GetCurrState() == ETurnState.ENM_ACTION_UNDERWAY);
+            LevelScene.RunUntil(() => !early.m_Active);   // the next player turn's countdown
+
+            Assert.True(late.m_Active);
+            Assert.Equal(1, late.m_TurnsTillExplodes);
+        }
+
+        /// <summary>A level's mortar spot: the script with its "Particle" child.</summary>
+        private static CMortarExplosion Shell(GameObject parent, string name, Vector3 position)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.parent = parent.transform;
+            go.transform.position = position;
+            GameObject particle = new GameObject("Particle");
+            particle.transform.parent = go.transform;
+            particle.AddComponent<ParticleSystem>();
+            return go.AddComponent<CMortarExplosion>();
+        }
     }
 }
