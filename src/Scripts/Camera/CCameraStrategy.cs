@@ -473,8 +473,7 @@ public class CCameraStrategy : MonoBehaviour
 		if (m_ReturnToLastFOV)
 		{
 			m_ReturnToLastFOV = false;
-			Vector3 vménan = m_PivotPosition;
-			float dist = (targetPos - vménan).magnitude;
+			float dist = (targetPos - m_PivotPosition).magnitude;
 			float timeForMove = GetTimeForMove(dist);
 			if (gameObject.activeSelf)
 			{
@@ -532,8 +531,7 @@ public class CCameraStrategy : MonoBehaviour
 		float zoomTarget = m_MinFOV + (fMinZoomFactorOnEnemyTurn * (m_MaxFOV - m_MinFOV));
 
 
-		Vector3 vménan = m_PivotPosition;
-		float dist = (targetPos - vménan).magnitude;
+		float dist = (targetPos - m_PivotPosition).magnitude;
 		float timeForMove = GetTimeForMove(dist);
 		m_LastFOV = m_Camera.fieldOfView;
 		m_ReturnToLastFOV = false;
@@ -593,8 +591,7 @@ public class CCameraStrategy : MonoBehaviour
 		Vector3 targetPivotPos = p1 + ((p2 - p1) / 2.0f) + distDelta;
 
 		// Calculate delay according target position relative to pivot
-		Vector3 vménan = m_PivotPosition;
-		float dist = (targetPivotPos - vménan).magnitude;
+		float dist = (targetPivotPos - m_PivotPosition).magnitude;
 		float timeForMove = GetTimeForMove(dist);
 
 		// Store FOV
