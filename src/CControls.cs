@@ -354,7 +354,7 @@ public class CControls : MonoBehaviour, IInputHandler
 
 		for (int i = 0; i < hits.Length; i++)
 		{
-			is_char = (bool) hits[i].collider.GetComponent<CCharacter>();
+			is_char = hits[i].collider.GetComponent<CCharacter>();
 			
 			if ((!curr_nearest_is_char && is_char) || hits[i].distance < nearest_d && !(is_char && curr_nearest_is_char)) // second check is to avoid touches behind the char that's between cam and actual char
 			{

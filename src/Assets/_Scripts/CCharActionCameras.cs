@@ -78,7 +78,7 @@ public class CCharActionCameras : MonoBehaviour
 			return null;
 		}
 		Camera camera3 = ChooseShootCameraByCoverEnvelope(currCoverEnv, param);
-		if ((bool)camera3)
+		if (camera3)
 		{
 			dir = targetPos - ((Component)camera3).transform.position;
 			if (!CTools.SphereCast(((Component)camera3).transform.position, 0.01f, dir, dir.magnitude, 2u))

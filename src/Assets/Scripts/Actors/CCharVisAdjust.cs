@@ -42,7 +42,7 @@ public class CCharVisAdjust : MonoBehaviour
 		
 		if( Random.value > 0.5f ) {
 			if(mat.name == "Armafinity_PKK" || mat.name == "Armafinity_PKK(Clone)" || mat.name == "Armafinity_PKK (Instance)") {
-				if((bool)gameObject.transform.Find("HeadsArab")) {
+				if(gameObject.transform.Find("HeadsArab")) {
 					GameObject arabHead = gameObject.transform.Find("HeadsArab").gameObject;
 					Object.Destroy( gameObject.transform.Find("Heads").gameObject );
 					arabHead.name = "Heads";
@@ -52,7 +52,7 @@ public class CCharVisAdjust : MonoBehaviour
 		}
 		
 		Transform helmT = gameObject.transform.Find("Helmet");
-		if((bool)helmT)
+		if(helmT)
 			m_Helmet = helmT.gameObject;
 		
 		// set new body variant
@@ -91,7 +91,7 @@ public class CCharVisAdjust : MonoBehaviour
 		if( m_CharVariant == ECharacterVariant.TERR_WORKER ) {
 			Transform headT = gameObject.transform.Find("Heads");
 			Transform headT_v2 = gameObject.transform.Find("Heads_v2");
-			if((bool)headT_v2 && (bool)headT) {
+			if(headT_v2 && headT) {
 				if(Random.value <= 0.5f)
 					headT_v2.gameObject.SetActive(false);
 				else 
@@ -101,12 +101,12 @@ public class CCharVisAdjust : MonoBehaviour
 				}
 			}
 		
-		if( m_HeadCover == ECharHeadCover.NONE && (bool)m_Helmet) {
+		if( m_HeadCover == ECharHeadCover.NONE && m_Helmet) {
 			Object.Destroy( m_Helmet );
 			this.gameObject.GetComponent<CCharacter>().NullHelmet();
 			}
 		
-		if( (bool)m_Helmet) {
+		if( m_Helmet) {
 			m_Helmet.transform.parent = this.gameObject.transform;
 			m_Helmet.transform.localPosition = Vector3.zero;
 			m_Helmet.transform.localRotation = Quaternion.identity;
@@ -124,13 +124,13 @@ public class CCharVisAdjust : MonoBehaviour
 		case ECharTextureVariant.TERR_WORKER_ONE:
 			m_Body.GetComponent<Renderer>().material = Object.Instantiate( 
 				Resources.Load( "Prefabs/Characters/Materials/Armafinity_TeroristWorker_Yellow" ) ) as Material;
-			if((bool)m_Helmet)
+			if(m_Helmet)
 				m_Helmet.GetComponent<Renderer>().material = m_Body.GetComponent<Renderer>().material;
 			break;
 		case ECharTextureVariant.TERR_WORKER_TWO:
 			m_Body.GetComponent<Renderer>().material = Object.Instantiate( 
 				Resources.Load( "Prefabs/Characters/Materials/Armafinity_TeroristWorker_Blue" ) ) as Material;
-			if((bool)m_Helmet)
+			if(m_Helmet)
 				m_Helmet.GetComponent<Renderer>().material = m_Body.GetComponent<Renderer>().material;
 			break;
 		case ECharTextureVariant.OPERATOR:
