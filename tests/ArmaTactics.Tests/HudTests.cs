@@ -57,6 +57,12 @@ namespace ArmaTactics.Tests
             Assert.False(CGUIIngameMenu.IsInGameMenuActive());
             Assert.Equal(1.0f, Time.timeScale);
             Assert.NotNull(GameObject.Find(anchor + "ButtonMenu"));
+
+            float closed = Time.realtimeSinceStartup;   // the button takes a click again after a quarter second
+            LevelScene.RunUntil(() => Time.realtimeSinceStartup - closed > 0.3f);
+            LevelScene.Click(anchor + "ButtonMenu");   // again while the menu still closes (0.75 s): ignored, the HUD stays
+            Assert.False(CGUIIngameMenu.IsInGameMenuActive());
+            Assert.NotNull(GameObject.Find(anchor + "ButtonMenu"));
         }
 
         [Fact]

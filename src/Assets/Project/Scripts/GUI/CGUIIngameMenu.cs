@@ -133,7 +133,6 @@ public class CGUIIngameMenu : MonoBehaviour
     public static void OpenIngameMenu(bool forceOpen = false)
     {
         CLevelInit.RefreshTimePlayedStat();
-        CGUIHUD.EnableHUDButtons(false);
 
         // Special Case: Datapad is open from main menu
         bool datapadActiveFromMM = false;
@@ -154,6 +153,8 @@ public class CGUIIngameMenu : MonoBehaviour
         {
             return;
         }
+
+        CGUIHUD.EnableHUDButtons(false);
 
         if (!datapadActiveFromMM)
         {
