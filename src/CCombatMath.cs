@@ -390,7 +390,7 @@ public class CCombatMath : MonoBehaviour
                     if (maxChance > 0.5f)
                     {
                         s_TimesOperatorsMissedInRow += 1.0f;
-                        hit = prob < (maxChance + 15f * s_TimesOperatorsMissedInRow);
+                        hit = prob < (maxChance + 0.15f * s_TimesOperatorsMissedInRow);
                     }
 
                     if (hit)

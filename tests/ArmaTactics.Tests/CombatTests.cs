@@ -31,6 +31,28 @@ namespace ArmaTactics.Tests
         }
 
         [Fact]
+        public void OperatorWithAHitChanceAboveHalfStillMissesSomeShotsOutsideVeteranMode()
+        {
+            CCharacter op = null, terrorist = null;
+            LevelScene.Load(chars =>
+            {
+                op = LevelScene.AddOperators(chars)[0];
+                terrorist = LevelScene.AddCharacter(chars, "Terrorist1", ECharType.TERRORIST, new Vector3(0f, 0f, 12f));
+            });
+            float chance = CCombatMath.GetAbilityProb(EAbilities.BASIC_SHOT, op, terrorist);
+            Assert.InRange(chance, 0.51f, 0.8f);
+
+            UnityEngine.Random.InitState(7);
+            int hits = 0;
+            for (int shot = 0; shot < 20; shot++)
+            {
+                if (CCombatMath.DoestHit(EAbilities.BASIC_SHOT, op, terrorist))
+                    hits++;
+            }
+            Assert.InRange(hits, 10, 19);   // a miss streak only raises the next shot's chance
+        }
+
+        [Fact]
         public void TapOnATerroristShowsTheFireButtonsHitChanceFromTheCombatMathAndItsAPMark()
         {
             CCharacter op = null, terrorist = null;
